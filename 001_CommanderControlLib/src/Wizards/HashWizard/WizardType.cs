@@ -1,0 +1,10 @@
+namespace CommanderControlLib.Wizards.HashWizard
+{
+  /// <summary>
+  /// Selects which of two reference hash-set sources the hash wizard uses.
+  /// </summary>
+  public enum WizardType
+  {
+    NIST, Wetstone
+  }
+}
