@@ -1,0 +1,10 @@
+using System;
+
+namespace P2CModel.NativeWrappers
+{
+	public interface IStreamValue
+	{
+		string Name { get; }
+		object Value { get; }
+	}
+}

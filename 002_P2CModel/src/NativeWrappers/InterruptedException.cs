@@ -1,0 +1,15 @@
+using System;
+
+namespace P2CModel.NativeWrappers
+{
+	/// <summary>
+	/// The operation was cancelled before it ended.
+	/// </summary>
+	public class InterruptedException : BaseNativeException
+	{
+		internal InterruptedException(string message)
+			: base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace P2CModel.NativeWrappers
+{
+	public enum StorageVariantType
+	{
+		Folder = 0,
+		File = 1
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+
+namespace P2CModel.Sessions
+{
+	/// <summary>
+	/// One export run: its id, description and the observer that hears when it ends.
+	/// </summary>
+	public class ExportSession : IDisposable
+	{
+		private string sessionId;
+		private string description;
+		private SessionObserver sessionObserver;
+
+		public ExportSession(string description)
+		{
+			this.sessionId = Guid.NewGuid().ToString();
+			this.description = description;
+			this.sessionObserver = new SessionObserver();
+		}
+
+		#region Properties
+
+		public string SessionId
+		{
+			get { return sessionId; }
+		}
+
+		public string Description
+		{
+			get { return description; }
+		}
+
+		public SessionObserver SessionObserver
+		{
+			get { return sessionObserver; }
+		}
+
+		#endregion
+
+		public void Dispose()
+		{
+			sessionObserver.Dispose();
+		}
+	}
+}
