@@ -1,0 +1,11 @@
+// Namespaces that the first commit's files import and take no type from.
+namespace cmn { }
+namespace cmn.Interfaces { }
+namespace P2CModel.Commands { }
+namespace P2CModel.Jobs { }
+namespace P2CModel.Nodes.Parsers { }
+namespace P2CModel.Nodes.Storage.Case.Detected { }
+namespace P2CModel.Properties { }
+namespace P2CModel.Tasks { }
+namespace UtilsLib.Enumerators.Storage { }
+namespace UtilsLib.Grid { }

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using P2CModel.NativeWrappers;
+using P2CModel.NodesLogic;
+using P2CModel.Nodes.Storage.Archive;
+
+namespace P2CModel.Nodes.Storage.NTFS
+{
+	/// <summary>
+	/// A folder of an NTFS file system.
+	/// </summary>
+	[NodeType("FS")]
+	[NodeType("NTFS")]
+	public class NTFSFolderNode : StorageFolderNode, IGridNode
+	{
+		public class NTFSFolderNodeGenerator : IStorageNodeGenerator
+		{
+			public StorageNode CreateNode(INode parent, StorageWrapper storage)
+			{
+				return new NTFSFolderNode(parent, storage);
+			}
+		}
+
+		private static string[] propertiesNames = new string[] { "file_size", "creation_time", "modification_time" };
+		internal static List<string> propertiesColumnsNames = new List<string>();
+		internal static ISortingValueCreator soringValueCreator = new ArchiveSortingValueCreator(typeof(NTFSFolderNode));
+
+		static NTFSFolderNode()
+		{
+			foreach (string name in propertiesNames)
+			{
+				propertiesColumnsNames.Add(resourceManager.GetHeader("Properties.NTFS." + name));
+			}
+		}
+
+		public NTFSFolderNode(INode parent, StorageWrapper storage)
+			: base(parent, storage)
+		{
+		}
+
+		/// <summary>
+		/// Folders before files, each by name.
+		/// </summary>
+		public static void SortNodes(INodeCollection nodes)
+		{
+			nodes.Sort(StorageFolderNodeReader.CompareFoldersFirst);
+		}
+
+		internal override string PropertyResourcePrefics
+		{
+			get { return "Properties.NTFS."; }
+		}
+
+		internal override string DefaultPropertyCategory
+		{
+			get { return resourceManager.GetHeader("Properties.Category.NTFS"); }
+		}
+
+		#region IGridNode Members
+
+		public ISortingValueCreator SortingValueCreator
+		{
+			get { return soringValueCreator; }
+		}
+
+		public IEnumerable<string> PropertiesColumnsNames
+		{
+			get { return propertiesColumnsNames; }
+		}
+
+		#endregion
+	}
+}

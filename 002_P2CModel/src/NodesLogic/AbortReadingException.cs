@@ -1,0 +1,11 @@
+using System;
+
+namespace P2CModel.NodesLogic
+{
+	/// <summary>
+	/// Thrown to leave a walk over nodes that its owner stopped.
+	/// </summary>
+	public class AbortReadingException : Exception
+	{
+	}
+}

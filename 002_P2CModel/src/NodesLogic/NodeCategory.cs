@@ -1,0 +1,8 @@
+namespace P2CModel.NodesLogic
+{
+	public enum NodeCategory
+	{
+		Case,
+		Storage
+	}
+}
