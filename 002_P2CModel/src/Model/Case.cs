@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using cmn.Interfaces.CaseDB;
 using P2CModel.Nodes.Storage.Case;
 
 namespace P2CModel.Model
@@ -11,12 +12,14 @@ namespace P2CModel.Model
 	{
 		private string folder;
 		private CaseNode caseNode;
+		private CaseDBProvider provider;
 
 		public Case(string folder)
 		{
 			this.folder = Path.GetFullPath(folder);
 			Directory.CreateDirectory(this.folder);
 			caseNode = new CaseNode(Path.GetFileName(this.folder));
+			provider = new CaseDBProvider(Path.Combine(this.folder, "case.xml"));
 		}
 
 		public string Folder
@@ -27,6 +30,16 @@ namespace P2CModel.Model
 		public CaseNode CaseNode
 		{
 			get { return caseNode; }
+		}
+
+		public CaseDBProvider Provider
+		{
+			get { return provider; }
+		}
+
+		public void Save()
+		{
+			provider.Save();
 		}
 
 		public void Dispose()
