@@ -12,6 +12,7 @@
  *   - Mount plugins come from the table below; each has a detector by file signature or name.
  *   - Export copies the exported storages (files, folders recursively, with their descriptors)
  *     under the target path.
+ *   - The agent keeps a skip list of storages (host paths) that enumeration leaves out.
  *   - Memory figures come from /proc.
  * Strings cross the boundary as UTF-16 (what Mono marshals for LPWStr); every entry point
  * returns NULL on success or an error handle that BaseNativeException.Dispatch reads and frees.
@@ -23,6 +24,7 @@
 #include <dirent.h>
 #include <errno.h>
 #include <fcntl.h>
+#include <pthread.h>
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -637,6 +639,55 @@ static int notify_progress(Observer *o, int64_t current, int64_t total)
 	return cont;
 }
 
+/* ------------------------------------------------------------------ skip list */
+
+static char *take_wstr(const unsigned char *buf, int64_t size, int64_t *pos);
+
+static char **skipped;
+static int skippedCount;
+static pthread_mutex_t skipLock = PTHREAD_MUTEX_INITIALIZER;
+
+static int is_skipped(const char *path)
+{
+	int i, r = 0;
+	pthread_mutex_lock(&skipLock);
+	for (i = 0; i < skippedCount && !r; i++)
+		r = strcmp(skipped[i], path) == 0;
+	pthread_mutex_unlock(&skipLock);
+	return r;
+}
+
+/* buffer: Int32 count, then the host paths of the storages to skip; replace drops the paths
+   kept so far, else the new ones join them. */
+EXPORT Error *SetSkipList_IAgentInfoProcessor(Processor *self, int replace, const unsigned char *buffer, int64_t size)
+{
+	int32_t n = 0, i;
+	int64_t pos = 4;
+	char **paths;
+	CHECK(self, K_AGENT_PROC);
+	if (size >= 4)
+		memcpy(&n, buffer, 4);
+	if (n < 0 || n > size / 4)
+		return fail(E_FAILED, "skip list: bad buffer");
+	paths = calloc(n + 1, sizeof(char *));
+	for (i = 0; i < n; i++)
+		if (!(paths[i] = take_wstr(buffer, size, &pos))) {
+			while (i > 0)
+				free(paths[--i]);
+			free(paths);
+			return fail(E_FAILED, "skip list: buffer ends early");
+		}
+	pthread_mutex_lock(&skipLock);
+	while (replace && skippedCount > 0)
+		free(skipped[--skippedCount]);
+	skipped = realloc(skipped, sizeof(char *) * (skippedCount + n + 1));
+	for (i = 0; i < n; i++)
+		skipped[skippedCount++] = paths[i];
+	pthread_mutex_unlock(&skipLock);
+	free(paths);
+	return NULL;
+}
+
 /* ------------------------------------------------------------------ storages */
 
 typedef struct {
@@ -741,7 +792,8 @@ static int cmp_names(const void *a, const void *b)
 	return strcmp(*(char *const *)a, *(char *const *)b);
 }
 
-/* Entry names of the children, in ordinal order; descriptors with a companion are left out. */
+/* Entry names of the children, in ordinal order; descriptors with a companion and skipped
+   storages are left out. */
 static int list_children(Storage *s, char ***out)
 {
 	DIR *d;
@@ -765,6 +817,14 @@ static int list_children(Storage *s, char ***out)
 				name = NULL;
 			}
 			free(companion);
+		}
+		if (name) {
+			char *p = join(s->path, name);
+			if (is_skipped(p)) {
+				free(name);
+				name = NULL;
+			}
+			free(p);
 		}
 		if (!name)
 			continue;

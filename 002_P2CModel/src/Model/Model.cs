@@ -184,6 +184,10 @@ namespace P2CModel.Model
 			f.Register(new IECacheRootNode.IECacheRootNodeGenerator(), "IECache");
 			f.Register(new IECacheRecordNode.IECacheRecordNodeGenerator(), "IECache/record");
 			f.Register(new NEMX_AttachmentsNode.NEMX_AttachmentsNodeGenerator(), "NEMX/attachments");
+			f.Register(new NEMX_DatabaseNode.NEMX_DatabaseNodeGenerator(), "NEMX/Database", "mail/aol", "mail/edb",
+				"mail/groupwise", "mail/nsf", "mail/pst", "mail/eml", "mail/emlx", "mail/maildir", "mail/windows_mail");
+			f.Register(new NEMX_ContainerNode.NEMX_ContainerNodeGenerator(), "NEMX/Container");
+			f.Register(new NEMX_MessageNode.NEMX_MessageNodeGenerator(), "NEMX/Message");
 			f.Register(new RegistryACESecurityNode.RegACESecurityNodeGenerator(), "Registry/ACE");
 			f.Register(new RegistryValueNode.RegistryValueNodeGenerator(), "Registry/value");
 		}

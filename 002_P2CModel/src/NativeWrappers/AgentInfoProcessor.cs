@@ -8,12 +8,15 @@ using UtilsLib.Utills;
 namespace P2CModel.NativeWrappers
 {
 	/// <summary>
-	/// Tells which plugins the agent loaded.
+	/// Tells which plugins the agent loaded and hands it the storages it skips.
 	/// </summary>
 	public class AgentInfoProcessor
 	{
 		[DllImport("P2CNative")]
 		static extern IntPtr GetPluginsInfo_IAgentInfoProcessor(IntPtr self, AllocHandler allocHandler);
+
+		[DllImport("P2CNative")]
+		static extern IntPtr SetSkipList_IAgentInfoProcessor(IntPtr self, bool replace, byte[] buffer, Int64 bufferSize);
 
 		private IntPtr self;
 
@@ -48,6 +51,16 @@ namespace P2CModel.NativeWrappers
 				}
 			}
 			return plugins;
+		}
+
+		/// <summary>
+		/// Hands the agent the skip list that SkipInfoBuilder made: the storages it names are left
+		/// out of what the agent enumerates. With replace the list kept so far is dropped, else the
+		/// new storages join it.
+		/// </summary>
+		public void SetSkipList(bool replace, byte[] skipInfo)
+		{
+			BaseNativeException.Dispatch(SetSkipList_IAgentInfoProcessor(self, replace, skipInfo, skipInfo.Length));
 		}
 	}
 }

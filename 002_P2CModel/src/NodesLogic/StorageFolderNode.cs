@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Threading;
 using P2CModel.NativeWrappers;
+using P2CModel.Nodes.Storage;
+using P2CModel.PluginContexts;
 using UtilsLib.Generic;
 
 namespace P2CModel.NodesLogic
@@ -10,6 +13,11 @@ namespace P2CModel.NodesLogic
 	/// </summary>
 	public class StorageFolderNode : StorageNode
 	{
+		/// <summary>
+		/// The mount of this folder's content, shown among its children; null when none.
+		/// </summary>
+		private StorageWrapper virtualFolder;
+
 		public StorageFolderNode(INode parent, StorageWrapper storage)
 			: base(parent, storage)
 		{
@@ -31,6 +39,74 @@ namespace P2CModel.NodesLogic
 		protected override IReader CreateReader()
 		{
 			return new StorageFolderNodeReader(this);
+		}
+
+		#region Virtual folder
+
+		/// <summary>
+		/// Mounts this folder's content through the plugin that detects it, as a virtual folder
+		/// among its children, and re-reads the children. NotSupportedNativeException when no
+		/// plugin detects it.
+		/// </summary>
+		public void MountVirtualFolder()
+		{
+			StorageWrapper mounted;
+			using (UserContext context = new UserContext(Connection))
+			{
+				string pluginId = Connection.StorageProcessor.GetPluginIdSource(context, Storage.Path, (int)MountSourceType.Folder);
+				mounted = Connection.StorageProcessor.MountSource(context, Storage.Path, (int)MountSourceType.Folder, pluginId);
+			}
+			lock (synchNodesReaded)
+			{
+				RemoveVirtualFolder();
+				virtualFolder = mounted;
+			}
+			BeginReRead();
+		}
+
+		/// <summary>
+		/// Unmounts the virtual folder; it leaves the children at the next re-read.
+		/// </summary>
+		public void RemoveVirtualFolder()
+		{
+			lock (synchNodesReaded)
+			{
+				if (virtualFolder != null)
+				{
+					virtualFolder.Dispose();
+					virtualFolder = null;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Drops the children and reads them again on a pool thread.
+		/// </summary>
+		public void BeginReRead()
+		{
+			ThreadPool.QueueUserWorkItem(delegate(object state)
+			{
+				try
+				{
+					lock (synchNodesReaded)
+					{
+						DisposeChilds();
+						Read();
+					}
+				}
+				catch (Exception ex)
+				{
+					Model.Model.MainModel.OnProcessException(ex);
+				}
+			});
+		}
+
+		#endregion
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			RemoveVirtualFolder();
 		}
 
 		/// <summary>
@@ -58,6 +134,13 @@ namespace P2CModel.NodesLogic
 						enumObserver.ProgressExtended += new ProgressExtendedDelegate(enumObserver_ProgressExtended);
 						enumObserver.Finished += new FinishedDelegate(enumObserver_Finished);
 						storageNode.Storage.EnumStorages(enumObserver);
+					}
+					// the virtual folder's node joins the children the engine gave
+					StorageFolderNode folder = storageNode as StorageFolderNode;
+					if (folder != null && folder.virtualFolder != null)
+					{
+						bool continue_ = true;
+						enumObserver_StorageFound(folder.virtualFolder.Clone(), ref continue_);
 					}
 					lock (node.Nodes)
 					{
