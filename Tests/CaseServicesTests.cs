@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using cmn.Interfaces.CaseDB.Bookmark;
 using P2CModel.Model;
 using P2CModel.NativeWrappers;
+using P2CModel.Nodes;
+using P2CModel.Nodes.Hashes;
 using P2CModel.Nodes.Storage;
 using P2CModel.Nodes.Storage.Case;
 using P2CModel.Nodes.Storage.NEMX;
@@ -85,6 +88,68 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BookmarksInBothFormsComeBackAfterSaveAndReopen()
+		{
+			Case activeCase = Model.MainModel.OpenCase(CaseFolder);
+			BookmarkFolderNode folder = activeCase.BookmarksRootNode.AddFolder("mail");
+			KeyPair pair = new KeyPair();
+			pair.Key = "sender";
+			pair.Value = "bob";
+			folder.AddBookmark("one", "case:/a", "desc", "text", "Search result", BookmarkDataType.BDTEmail,
+				new List<KeyPair>(new KeyPair[] { pair }));
+			folder.AddBookmark("two", "case:/b", "desc2", "text2", "Search result");
+			activeCase.Save();
+
+			BookmarkFolderNode reopened = (BookmarkFolderNode)Assert.Single(Model.MainModel.OpenCase(CaseFolder).BookmarksRootNode.Nodes);
+			Assert.Equal("mail", reopened.Name);
+			Assert.Equal(2, reopened.Bookmarks.Count);
+			BookmarkData one = reopened.Bookmarks[0];
+			Assert.Equal("one case:/a desc text Search result BDTEmail sender=bob",
+				string.Join(" ", new string[] { one.Name, one.URL, one.Description, one.Data, one.Source, one.Type.ToString(),
+				one.Properties[0].Key + "=" + one.Properties[0].Value }));
+			Assert.Equal("case:/b", reopened.Bookmarks[1].URL);
+			Assert.Equal(BookmarkDataType.BDTUnknown, reopened.Bookmarks[1].Type);
+			Assert.Empty(reopened.Bookmarks[1].Properties);
+		}
+
+		[Fact]
+		public void Md5sAddedOneOrAsAGroupAreInTheListWithItsLastModifiedUpdated()
+		{
+			DatabaseRootNode list = Model.MainModel.OpenCase(CaseFolder).HashesRootNode.CreateList("known");
+			DateTime before = (DateTime)list.PropertyBag.Properties[2].Value;
+			Thread.Sleep(20);
+			list.AddGroupMD5("bad", "aa", "one");
+			Dictionary<string, string> dict = new Dictionary<string, string>();
+			dict.Add("bb", "two");
+			dict.Add("cc", "three");
+			list.AddGroupMD5("bad", dict);
+			list.UpdateLastModifiedProperty();
+
+			List<string> hashes = new List<string>();
+			foreach (cmn.Interfaces.CaseDB.HashData hash in list.Hashes)
+			{
+				hashes.Add(hash.Group + "/" + hash.MD5 + "/" + hash.Description);
+			}
+			Assert.Equal(new string[] { "bad/aa/one", "bad/bb/two", "bad/cc/three" }, hashes);
+			Assert.Equal("Hashes", list.PropertyBag.Properties[1].Name);
+			Assert.Equal(3, list.PropertyBag.Properties[1].Value);
+			Assert.Equal("Last modified", list.PropertyBag.Properties[2].Name);
+			Assert.True((DateTime)list.PropertyBag.Properties[2].Value > before);
+		}
+
+		[Fact]
+		public void AnMd5TheGroupHoldsTakesTheNewDescriptionAndOtherGroupsKeepTheirOwn()
+		{
+			DatabaseRootNode list = Model.MainModel.OpenCase(CaseFolder).HashesRootNode.CreateList("known");
+			list.AddGroupMD5("bad", "aa", "one");
+			list.AddGroupMD5("bad", "aa", "again");
+			list.AddGroupMD5("good", "aa", "other");
+			Assert.Equal(2, list.Hashes.Count);
+			Assert.Equal("again", list.Hashes[0].Description);
+			Assert.Equal("good", list.Hashes[1].Group);
+		}
+
+		[Fact]
 		public void AVirtualFolderAppearsAmongTheChildrenAfterAReReadAndIsGoneAfterRemoval()
 		{
 			MountPointNode mountPoint = NodesTests.Mount(CaseFolder, Evidence("mbox/cur", "mbox/new", "mbox/tmp"));
@@ -124,6 +189,44 @@ namespace Tests
 			Assert.Equal("NFSFolderNode:c", Names(ReadAfter(root, root.BeginReRead)));
 			Skip(root, true, "c");
 			Assert.Equal("NFSFolderNode:a NFSFolderNode:b", Names(ReadAfter(root, root.BeginReRead)));
+		}
+
+		[Fact]
+		public void CaseInfoHashListsAndMountPointsComeBackAfterSaveAndReopen()
+		{
+			string ev = Evidence("docs");
+			NodesTests.Mount(CaseFolder, ev);
+			Case activeCase = Model.MainModel.ActiveCase;
+			activeCase.Info.InvestigatorName = "ann";
+			activeCase.HashesRootNode.CreateList("known").AddGroupMD5("bad", "aa", "one");
+			activeCase.Save();
+
+			Case reopened = Model.MainModel.OpenCase(CaseFolder);
+			Assert.Equal("ann", reopened.Info.InvestigatorName);
+			DatabaseRootNode list = (DatabaseRootNode)Assert.Single(reopened.HashesRootNode.Nodes);
+			Assert.Equal("known bad aa one", list.Name + " " + list.Hashes[0].Group + " " + list.Hashes[0].MD5 + " " + list.Hashes[0].Description);
+			MountPointNode mountPoint = (MountPointNode)Assert.Single(reopened.CaseNode.Nodes);
+			Assert.Equal(ev, mountPoint.Source);
+			Assert.NotNull(NodesTests.Child(mountPoint.Nodes[0], "docs"));
+			Assert.Single(reopened.Provider.MountPoints);
+		}
+
+		[Fact]
+		public void EvidenceThatCannotBeMountedAgainIsReportedAndStaysInTheCase()
+		{
+			string ev = Evidence("docs");
+			NodesTests.Mount(CaseFolder, ev);
+			Model.MainModel.ActiveCase.Save();
+			Directory.Delete(ev, true);
+
+			List<Exception> reported = new List<Exception>();
+			ProcessExceptionDelegate handler = delegate(Exception ex) { reported.Add(ex); };
+			Model.MainModel.ProcessException += handler;
+			Case reopened = Model.MainModel.OpenCase(CaseFolder);
+			Model.MainModel.ProcessException -= handler;
+			Assert.IsType<OpenFailedException>(Assert.Single(reported));
+			Assert.Empty(reopened.CaseNode.Nodes);
+			Assert.Equal(ev, Assert.Single(reopened.Provider.MountPoints).Source);
 		}
 
 		[Fact]

@@ -86,7 +86,8 @@ namespace P2CModel.Model
 		}
 
 		/// <summary>
-		/// Opens the case kept in a folder, made if it does not exist, as the active case.
+		/// Opens the case kept in a folder, made if it does not exist, as the active case, and mounts
+		/// its evidence again.
 		/// </summary>
 		public Case OpenCase(string folder)
 		{
@@ -95,6 +96,7 @@ namespace P2CModel.Model
 				activeCase.Dispose();
 			}
 			activeCase = new Case(folder);
+			activeCase.MountSavedEvidence();
 			return activeCase;
 		}
 

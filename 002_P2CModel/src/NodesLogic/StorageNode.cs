@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using P2CModel.NativeWrappers;
 using P2CModel.Nodes.Storage.Case;
+using P2CModel.Nodes.Types;
 using UtilsLib.PropertyUtils;
 
 namespace P2CModel.NodesLogic
@@ -20,6 +21,7 @@ namespace P2CModel.NodesLogic
 		private StorageWrapper storage;
 		protected string storageType;
 		private PropertyBag propertyBag = new PropertyBag();
+		private IndexResult indexResult;
 
 		public StorageNode(INode parent, StorageWrapper storage)
 			: base(parent)
@@ -85,6 +87,15 @@ namespace P2CModel.NodesLogic
 		public override string IconName
 		{
 			get { return IsContainer ? "folder" : "file"; }
+		}
+
+		/// <summary>
+		/// What indexing found for this storage; null while it is not indexed.
+		/// </summary>
+		public IndexResult IndexResult
+		{
+			get { return indexResult; }
+			set { indexResult = value; }
 		}
 
 		public virtual bool CanBeIndexed

@@ -47,6 +47,11 @@ namespace P2CModel.Nodes.Storage.Case
 			get { return source; }
 		}
 
+		public MountSourceType MountSourceType
+		{
+			get { return mountSourceType; }
+		}
+
 		public string PluginId
 		{
 			get { return pluginId; }

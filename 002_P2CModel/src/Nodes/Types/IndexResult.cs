@@ -1,0 +1,13 @@
+namespace P2CModel.Nodes.Types
+{
+	/// <summary>
+	/// What indexing found for one file: its name, its MD5 and the URL of its node as the case
+	/// data keeps it.
+	/// </summary>
+	public class IndexResult
+	{
+		public string Name = "";
+		public string MD5 = "";
+		public string URL = "";
+	}
+}
