@@ -4,6 +4,5 @@ namespace P2CModel.Jobs { }
 namespace P2CModel.Nodes.Parsers { }
 namespace P2CModel.Nodes.Storage.Case.Detected { }
 namespace P2CModel.Properties { }
-namespace P2CModel.Tasks { }
 namespace UtilsLib.Enumerators.Storage { }
 namespace UtilsLib.Grid { }

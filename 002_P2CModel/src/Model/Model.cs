@@ -25,6 +25,7 @@ using P2CModel.Nodes.Storage.NEMX;
 using P2CModel.Nodes.Storage.NFS;
 using P2CModel.Nodes.Storage.NTFS;
 using P2CModel.Nodes.Storage.Registry;
+using P2CModel.Tasks;
 
 namespace P2CModel.Model
 {
@@ -41,6 +42,7 @@ namespace P2CModel.Model
 
 		private ResourceManager resourceManager = new ResourceManager();
 		private StorageNodeFactory storageNodeFactory = new StorageNodeFactory();
+		private TaskPool taskPool = new TaskPool();
 		private Case activeCase;
 		private Dictionary<string, Image> nativeImages = new Dictionary<string, Image>();
 
@@ -78,6 +80,11 @@ namespace P2CModel.Model
 		public StorageNodeFactory StorageNodeFactory
 		{
 			get { return storageNodeFactory; }
+		}
+
+		public TaskPool TaskPool
+		{
+			get { return taskPool; }
 		}
 
 		public Case ActiveCase
