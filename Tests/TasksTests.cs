@@ -4,7 +4,9 @@ using System.IO;
 using System.Threading;
 using cmn.Interfaces.CaseDB;
 using P2CModel.CounterLogic;
+using P2CModel.NativeWrappers;
 using P2CModel.Nodes.Storage.Case;
+using P2CModel.Nodes.Storage.Chat.Trillian;
 using P2CModel.NodesLogic;
 using P2CModel.Tasks;
 using P2CModel.Tasks.Helpers;
@@ -198,6 +200,80 @@ namespace Tests
 			Assert.Equal(3, SearchHelper.GetAllResults(first.Id).Count);
 			Assert.Empty(SearchHelper.GetAllResults(second.Id));
 			Assert.NotEqual(first.Id, new SearchTask(new SearchStarter("x", new INode[0])).Id);
+		}
+
+		private static INode Open(URLNavigator navigator, string url)
+		{
+			INode opened = null;
+			ManualResetEvent done = new ManualResetEvent(false);
+			navigator.NavigationComplete += delegate(URLNavigator n, INode node) { opened = node; done.Set(); };
+			navigator.OpenURL(url);
+			Assert.True(done.WaitOne(10000));
+			return opened;
+		}
+
+		[Fact]
+		public void OpeningARecordLandsOnItsParentUnlessASearchOpensIt()
+		{
+			INode root = NodesTests.Mount(Path.Combine(dir, "case"), NodesTests.MakeEvidence(dir)).Nodes[0];
+			string url = root.URL + "/chat/trillian/m1";
+
+			URLNavigator navigator = new URLNavigator();
+			List<int> progress = new List<int>();
+			navigator.ReportProgress += delegate(URLNavigator n, int percent, string message) { progress.Add(percent); };
+			INode node = Open(navigator, url + "?start=2");
+			Assert.IsType<Trillian_DatabaseNode>(node);
+			Assert.Equal(root.URL + "/chat/trillian", node.URL);
+			Assert.Equal("m1", navigator.Parameters["item"]);
+			Assert.False(navigator.Parameters.ContainsKey("start"));
+			Assert.NotEmpty(progress);
+
+			URLNavigator search = new URLNavigator();
+			search.URLConvertorParameter = Search_URLParameter.Self;
+			node = Open(search, url + "?start=3&len=2&stream=message text");
+			Assert.IsType<Trillian_MessageNode>(node);
+			Assert.Equal(url, node.URL);
+			Assert.Equal("3", search.Parameters["start"]);
+			Assert.Equal("message text", search.Parameters["stream"]);
+			Assert.Null(Open(new URLNavigator(), root.URL + "/chat/none"));
+		}
+
+		[Fact]
+		public void StoragesOpenedByURLMakeNodesThatKeepTheirTreeURL()
+		{
+			MountPointNode mountPoint = NodesTests.Mount(Path.Combine(dir, "case"), NodesTests.MakeEvidence(dir));
+			string url = mountPoint.Nodes[0].URL + "/chat/trillian";
+			List<IDisposable> objectsToDispose;
+			StorageWrapper storage = URLNavigator.OpenStorageByURL(url, out objectsToDispose);
+			Assert.Equal("chat/trillian/database", storage.StorageType);
+			Assert.Same(mountPoint.Connection, NodeUtils.GetConnectionByURL(url));
+
+			List<StorageNode> chain = new List<StorageNode>();
+			Model.MainModel.StorageNodeFactory.CreateNodesChain(objectsToDispose, chain,
+				delegate(StorageNode first, string firstUrl) { first.InjectionInit(NodeUtils.GetConnectionByURL(firstUrl), firstUrl); },
+				storage, url);
+			Assert.Equal(3, chain.Count);
+			Assert.Same(chain[1], chain[2].Parent);
+			Assert.Equal(url, chain[2].URL);
+			Assert.Same(mountPoint.Connection, chain[2].Connection);
+
+			StorageNode node = Model.MainModel.StorageNodeFactory.CreateNode(storage.StorageType, null, storage);
+			node.InjectionInit(mountPoint.Connection, url, storage.Path);
+			URLNavigator navigator = new URLNavigator();
+			navigator.URLConvertorParameter = Search_URLParameter.Self;
+			INode target = navigator.NavigateURLEnding("/m1?len=2", node);
+			Assert.Equal(url + "/m1", target.URL);
+			Assert.Equal("2", navigator.Parameters["len"]);
+			Assert.Same(node, navigator.NavigateURLEnding(null, node));
+
+			node.Dispose();
+			foreach (StorageNode n in chain)
+			{
+				n.Dispose();
+			}
+			URLNavigator.ClearObjectsToDispose(objectsToDispose);
+			Assert.Empty(objectsToDispose);
+			URLNavigator.ClearObjectsToDispose(null);
 		}
 	}
 }

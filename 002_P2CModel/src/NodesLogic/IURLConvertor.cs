@@ -23,5 +23,11 @@ namespace P2CModel.NodesLogic
 	/// </summary>
 	public class Search_URLParameter : IURLConvertorParameter
 	{
+		private static Search_URLParameter self = new Search_URLParameter();
+
+		public static Search_URLParameter Self
+		{
+			get { return self; }
+		}
 	}
 }

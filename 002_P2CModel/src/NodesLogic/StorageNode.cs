@@ -20,6 +20,8 @@ namespace P2CModel.NodesLogic
 		private StorageWrapper storage;
 		protected string storageType;
 		private PropertyBag propertyBag = new PropertyBag();
+		private Connection injectedConnection;
+		private string injectedURL;
 
 		public StorageNode(INode parent, StorageWrapper storage)
 			: base(parent)
@@ -68,10 +70,36 @@ namespace P2CModel.NodesLogic
 			}
 		}
 
+		/// <summary>
+		/// Gives a node made outside the case tree the connection and URL it has in the tree.
+		/// </summary>
+		public void InjectionInit(Connection connection, string url)
+		{
+			injectedConnection = connection;
+			injectedURL = url;
+		}
+
+		/// <summary>
+		/// The path is that of the node's storage, which the storage itself gives.
+		/// </summary>
+		public void InjectionInit(Connection connection, string url, string path)
+		{
+			InjectionInit(connection, url);
+		}
+
+		public override string URL
+		{
+			get { return injectedURL != null ? injectedURL : base.URL; }
+		}
+
 		public virtual Connection Connection
 		{
 			get
 			{
+				if (injectedConnection != null)
+				{
+					return injectedConnection;
+				}
 				StorageNode parentStorage = Parent as StorageNode;
 				if (parentStorage != null)
 				{
