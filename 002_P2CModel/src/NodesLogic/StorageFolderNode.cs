@@ -242,10 +242,12 @@ namespace P2CModel.NodesLogic
 			}
 
 			/// <summary>
-			/// Adds the nodes that the reading itself does not give; the base adds none.
+			/// Adds the nodes that the reading itself does not give (the base adds none) and gives
+			/// the nodes read their index results.
 			/// </summary>
 			protected virtual void MergeIndexingAddMissingNodes()
 			{
+				P2CModel.Tasks.Storage.IndexingTask.MergeIndexResults(node);
 			}
 
 			/// <summary>

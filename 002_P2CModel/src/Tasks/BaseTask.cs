@@ -82,6 +82,14 @@ namespace P2CModel.Tasks
 		/// </summary>
 		protected void WalkStorages(StorageWrapper storage, string url, StorageVisitor visit)
 		{
+			WalkStorages(storage, url, visit, true);
+		}
+
+		/// <summary>
+		/// Not deep, the storages right below are visited and not walked.
+		/// </summary>
+		protected void WalkStorages(StorageWrapper storage, string url, StorageVisitor visit, bool deep)
+		{
 			visit(storage, url);
 			if (stopping || storage.VariantType != StorageVariantType.Folder)
 			{
@@ -105,7 +113,14 @@ namespace P2CModel.Tasks
 					{
 						break;
 					}
-					WalkStorages(child, url + "/" + child.Name, visit);
+					if (deep)
+					{
+						WalkStorages(child, url + "/" + child.Name, visit, true);
+					}
+					else
+					{
+						visit(child, url + "/" + child.Name);
+					}
 				}
 			}
 			finally
