@@ -5,7 +5,9 @@ using System.Threading;
 using P2CModel.Model;
 using P2CModel.Nodes.Types;
 using P2CModel.NodesLogic;
+using P2CModel.Reports;
 using P2CModel.Tasks;
+using P2CModel.Tasks.Helpers;
 using P2CModel.Tasks.Storage;
 using Xunit;
 
@@ -104,6 +106,55 @@ namespace Tests
 			Case reopened = Model.MainModel.OpenCase(Path.Combine(dir, "case"));
 			INode root = ((INode)Assert.Single(reopened.CaseNode.Nodes)).Nodes[0];
 			Assert.Equal("2C1743A391305FBF367DF8E4F069F9F9", ((StorageNode)NodesTests.Child(root, "docs/a.txt")).IndexResult.MD5);
+		}
+
+		/// <summary>
+		/// The HTML page of a report over a search for "alp" in docs, with 5 bytes before and 1
+		/// after each hit.
+		/// </summary>
+		private string Report(INode docs, bool infoAndFiles, out SearchTask search)
+		{
+			Model.MainModel.ActiveCase.Info.InvestigatorName = "ann <a>";
+			search = new SearchStarter("alp", new INode[] { docs }).Start();
+			Wait(search);
+
+			ExtendReportTask task = new ExtendReportTask(ReportType.HTMLSearchResult);
+			HTMLSearchResultReport report = (HTMLSearchResultReport)task.Report;
+			task.Report.FilePath = Path.Combine(dir, "report.html");
+			report.SearchProcessor = search;
+			report.IncludeInfo = infoAndFiles;
+			report.InvestigatorInfo = Model.MainModel.ActiveCase.Info;
+			report.ExportFiles = infoAndFiles;
+			report.ContextBefore = 5;
+			report.ContextAfter = 1;
+			Run(task);
+			return File.ReadAllText(report.FilePath);
+		}
+
+		[Fact]
+		public void AReportTaskOverAFinishedSearchWritesItsResultsAsHtml()
+		{
+			INode docs = MountDocs();
+			SearchTask search;
+			string html = Report(docs, true, out search);
+			Assert.Contains("Investigator: ann &lt;a&gt;", html);
+			Assert.Contains("<h2>a.txt</h2>", html);
+			Assert.Contains(docs.URL + "/a.txt", html);
+			Assert.Contains("<tr><td>0</td><td><b>alp</b>h</td></tr>", html);
+			int id = Assert.Single(SearchHelper.GetAllResults(search.Id)).Id;
+			Assert.Contains("<a href=\"report_files/" + id + "\">", html);
+			Assert.Equal("alpha", File.ReadAllText(Path.Combine(dir, "report_files", id.ToString(), "a.txt")));
+		}
+
+		[Fact]
+		public void AReportWithoutInfoAndFilesNamesNoInvestigatorAndExportsNothing()
+		{
+			SearchTask search;
+			string html = Report(MountDocs(), false, out search);
+			Assert.DoesNotContain("ann", html);
+			Assert.DoesNotContain("report_files", html);
+			Assert.Contains("<b>alp</b>h", html);
+			Assert.False(Directory.Exists(Path.Combine(dir, "report_files")));
 		}
 	}
 }
