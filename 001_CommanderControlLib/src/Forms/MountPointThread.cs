@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using P2CModel.NativeWrappers;
 using P2CModel.Nodes.Storage;
+using P2CModel.Nodes.Storage.Case;
 using System.Threading;
 using P2CModel.Nodes;
 using System.Diagnostics;
@@ -95,7 +96,7 @@ namespace CommanderControlLib.Forms
                             // An empty plugin key stands for "no plugin" and is passed as null.
                             // The second constructor stores a null pluginId as an empty string,
                             // because a Dictionary key cannot be null.
-                            Common.Model.ActiveCase.CaseNode.CreateMountPoint(mountSource.source, null, mountSource.mountSourceType, connection.IpAddress, connection.Port, plugin == "" ? null : plugin, refMountPoint);
+                            P2CModel.Model.Model.MainModel.ActiveCase.CaseNode.CreateMountPoint(mountSource.source, null, mountSource.mountSourceType, connection.IpAddress, connection.Port, plugin == "" ? null : plugin, refMountPoint);
                             MountPointNode mountPoint = refMountPoint.Value;
                             if (mountPoint != null)
                             {

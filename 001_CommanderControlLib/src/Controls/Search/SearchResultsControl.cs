@@ -15,7 +15,6 @@ using cmn.Interfaces.CaseDB;
 using cmn.Interfaces.CaseDB.Bookmark;
 using P2CModel.Tasks.Helpers;
 
-using Common = CommanderControlLib.ControlLibraryCommon;
 using UtilsLib.Utills;
 
 using P2CModel.Tasks;
@@ -217,9 +216,9 @@ namespace CommanderControlLib.Controls.Search
         int itemsOnPage = 0;
         bool closed;
         List<string> storagesNeedParents;
-        static string strResultStatus = Common.Model.ResourceManager.GetHeader("SearchControl.strResultStatus");
-        static string strPageStatus = Common.Model.ResourceManager.GetHeader("SearchControl.strPageStatus");
-        static string strPageStatusProcessing = Common.Model.ResourceManager.GetHeader("SearchControl.strPageStatusProcessing");
+        static string strResultStatus = Model.MainModel.ResourceManager.GetHeader("SearchControl.strResultStatus");
+        static string strPageStatus = Model.MainModel.ResourceManager.GetHeader("SearchControl.strPageStatus");
+        static string strPageStatusProcessing = Model.MainModel.ResourceManager.GetHeader("SearchControl.strPageStatusProcessing");
         object syncClosed = new object();
 
         /// <summary>
@@ -295,12 +294,12 @@ namespace CommanderControlLib.Controls.Search
             toolStripButtonReload.ImageIndex = Common.ImageKeeper.GetIconIndex("refreshall");
 
             // langauges
-            toolStripLabelItemsOnPage.Text = Common.Model.ResourceManager.GetHeader("IndexReportControl.toolStripLabelItemsOnPage");
-            toolStripButtonReload.Text = Common.Model.ResourceManager.GetHeader("SearchControl.toolStripButtonReload");
-            toolStripButtonFirst.Text = Common.Model.ResourceManager.GetHeader("IndexReportControl.toolStripButtonFirst");
-            toolStripButtonPrev.Text = Common.Model.ResourceManager.GetHeader("IndexReportControl.toolStripButtonPrev");
-            toolStripButtonNext.Text = Common.Model.ResourceManager.GetHeader("IndexReportControl.toolStripButtonNext");
-            toolStripButtonLast.Text = Common.Model.ResourceManager.GetHeader("IndexReportControl.toolStripButtonLast");
+            toolStripLabelItemsOnPage.Text = Model.MainModel.ResourceManager.GetHeader("IndexReportControl.toolStripLabelItemsOnPage");
+            toolStripButtonReload.Text = Model.MainModel.ResourceManager.GetHeader("SearchControl.toolStripButtonReload");
+            toolStripButtonFirst.Text = Model.MainModel.ResourceManager.GetHeader("IndexReportControl.toolStripButtonFirst");
+            toolStripButtonPrev.Text = Model.MainModel.ResourceManager.GetHeader("IndexReportControl.toolStripButtonPrev");
+            toolStripButtonNext.Text = Model.MainModel.ResourceManager.GetHeader("IndexReportControl.toolStripButtonNext");
+            toolStripButtonLast.Text = Model.MainModel.ResourceManager.GetHeader("IndexReportControl.toolStripButtonLast");
 
             // treeView
             treeViewResults.ImageList = Common.ImageKeeper.SmallIconsList;
@@ -333,8 +332,8 @@ namespace CommanderControlLib.Controls.Search
                                                                  "Dump/FileStorage",
                                                                  "Dump/KeyStorage"
             });
-            Common.SetCommonColorOptions(this);
-            Common.SetCommonFontSizeOptions(this);
+            ControlLibraryCommon.SetCommonColorOptions(this);
+            ControlLibraryCommon.SetCommonFontSizeOptions(this);
             Common.Config.ColorOptionsChanged += new ColorOptionsChangedDelegate(ColorOptions_Changed);
             Common.Config.FontSizeOptionsChanged += new FontSizeOptionsChangedDelegate(FontSizeOptions_Changed);
         }
@@ -343,7 +342,7 @@ namespace CommanderControlLib.Controls.Search
         {
             try
             {
-                Common.SetCommonFontSizeOptions(this);
+                ControlLibraryCommon.SetCommonFontSizeOptions(this);
             }
             catch (Exception ex) { Common.ExplorerManager.OnProcessException(ex); }
 
@@ -352,7 +351,7 @@ namespace CommanderControlLib.Controls.Search
         {
             try
             {
-                Common.SetCommonColorOptions(this);
+                ControlLibraryCommon.SetCommonColorOptions(this);
             }
             catch (Exception ex) { Common.ExplorerManager.OnProcessException(ex); }
 
@@ -897,7 +896,7 @@ namespace CommanderControlLib.Controls.Search
         private bool CheckEvidencePresent(IList<string> urls)
         {
             // A search over the case root alone always allows export.
-            if (urls.Count == 1 && (urls[0] == Common.Model.ActiveCase.CaseNode.Path))
+            if (urls.Count == 1 && (urls[0] == Model.MainModel.ActiveCase.CaseNode.URL))
             {
                 return true;
             }
@@ -912,7 +911,7 @@ namespace CommanderControlLib.Controls.Search
                 if (parts.Length >= 2)
                 {
                     string name = parts[1].ToLower();
-                    INode rootNode = Common.Model.ActiveCase.CaseNode;
+                    INode rootNode = Model.MainModel.ActiveCase.CaseNode;
                     rootNode.Read();
                     foreach (INode node in rootNode.Nodes)
                     {
@@ -2033,7 +2032,7 @@ namespace CommanderControlLib.Controls.Search
                 // only while the task is still in the pool and neither completed nor failed.
                 miGenerateReport.Visible = searchProcessor.IsFinished;
                 miExport.Visible = exportEnabled && AreNodesExportable(treeViewResults.SelectedNodes);
-                ITask task = Common.Model.TaskPool.FindTaskByID(searchProcessor.Id);
+                ITask task = Model.MainModel.TaskPool.FindTaskByID(searchProcessor.Id);
                 miExportAll.Visible = exportEnabled && task != null && task.TaskState != TaskState.Completed && task.TaskState != TaskState.Failed && AreNodesExportable(treeViewResults.SelectedNodes);
             }
             catch (Exception ex) { Common.ExplorerManager.OnProcessException(ex); }
@@ -2201,12 +2200,12 @@ namespace CommanderControlLib.Controls.Search
                     report.SearchProcessor = searchProcessor;
                     report.ExportFiles = srf.ExportData;
                     report.IncludeInfo = srf.IncludeInfo;
-                    report.InvestigatorInfo = Common.Model.ActiveCase.Info;
+                    report.InvestigatorInfo = Model.MainModel.ActiveCase.Info;
                     report.ExportType = srf.ExportType;
                     report.ContextBefore = srf.ContextBefore;
                     report.ContextAfter = srf.ContextAfter;
                     report.UsedSearchParamsTypes = usedSearchParamsTypes;
-                    Common.Model.TaskPool.Add(task);
+                    Model.MainModel.TaskPool.Add(task);
                 }
             }
             catch (Exception ex) { Common.ExplorerManager.OnProcessException(ex); }
@@ -2398,7 +2397,7 @@ namespace CommanderControlLib.Controls.Search
                     if (storagesNeedParents.Contains(storageWrapper.StorageType))
                     {
                         List<StorageNode> nodesChain = new List<StorageNode>();
-                        Common.Model.Model.MainModel.StorageNodeFactory.CreateNodesChain(objectsToDispose_, nodesChain, InitFirst, storageWrapper, urlFull);
+                        Model.MainModel.StorageNodeFactory.CreateNodesChain(objectsToDispose_, nodesChain, InitFirst, storageWrapper, urlFull);
 
                         // dispose all but last
                         navigatedNode_ = nodesChain[nodesChain.Count - 1];
@@ -2410,7 +2409,7 @@ namespace CommanderControlLib.Controls.Search
                     }
                     else
                     {
-                        navigatedNode_ = Common.Model.Model.MainModel.StorageNodeFactory.CreateNode(storageWrapper.StorageType, null, storageWrapper);
+                        navigatedNode_ = Model.MainModel.StorageNodeFactory.CreateNode(storageWrapper.StorageType, null, storageWrapper);
                         Connection connection = NodeUtils.GetConnectionByURL(urlFull);
                         // need special init
                         navigatedNode_.InjectionInit(connection, urlFull, urlPath);
@@ -2575,8 +2574,8 @@ namespace CommanderControlLib.Controls.Search
                                 string category; 
                                 if (param.TryGetValue("exifCategory", out category))
                                 {
-                                    category = Common.Model.ResourceManager.GetHeader("SearchControl.Results." + category);
-                                    string nodeName = Common.Model.ResourceManager.GetHeader("SearchControl.Results." + stream);
+                                    category = Model.MainModel.ResourceManager.GetHeader("SearchControl.Results." + category);
+                                    string nodeName = Model.MainModel.ResourceManager.GetHeader("SearchControl.Results." + stream);
                                     Common.ExplorerManager.OnPropertiesSelectExifItem(category, nodeName);
                                 } else
                                 {

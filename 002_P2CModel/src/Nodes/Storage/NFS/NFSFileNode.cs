@@ -22,5 +22,13 @@ namespace P2CModel.Nodes.Storage.NFS
 			: base(parent, storage)
 		{
 		}
+
+		/// <summary>
+		/// The file's path on this machine.
+		/// </summary>
+		public string FilePath
+		{
+			get { return Storage.Path; }
+		}
 	}
 }

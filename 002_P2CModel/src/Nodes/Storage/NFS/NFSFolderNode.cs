@@ -29,6 +29,14 @@ namespace P2CModel.Nodes.Storage.NFS
 		}
 
 		/// <summary>
+		/// The folder's path on this machine.
+		/// </summary>
+		public string FilePath
+		{
+			get { return Storage.Path; }
+		}
+
+		/// <summary>
 		/// The connection given, else the mount point's.
 		/// </summary>
 		public override Connection Connection

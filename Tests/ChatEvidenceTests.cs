@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Common;
+using CommanderControlLib.Forms;
+using Microsoft.Win32;
+using P2CModel.Model;
+using P2CModel.NodesLogic;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The chat evidence dialog driven in code as a user drives it.
+	/// </summary>
+	[Collection("Model")]
+	public class ChatEvidenceTests : IDisposable
+	{
+		const string ShellFolders = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders";
+		const string Run = @"Software\Microsoft\Windows\CurrentVersion\Run";
+
+		private string dir = Path.Combine(Path.GetTempPath(), "chat" + Guid.NewGuid().ToString("N"));
+		private ChatNewEvidenceForm form;
+
+		public ChatEvidenceTests()
+		{
+			Model.MainModel.OpenCase(Path.Combine(dir, "case"));
+		}
+
+		public void Dispose()
+		{
+			if (form != null)
+			{
+				form.Close();
+				form.Dispose();
+			}
+			Model.MainModel.OpenCase(Path.Combine(dir, "case")).Dispose();
+			Directory.Delete(dir, true);
+		}
+
+		#region Helpers
+
+		class Log : TraceListener
+		{
+			public StringBuilder Text = new StringBuilder();
+			public override void Write(string message) { lock (Text) Text.Append(message); }
+			public override void WriteLine(string message) { lock (Text) Text.AppendLine(message); }
+		}
+
+		static T F<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		static void Pump(Func<bool> done)
+		{
+			DateTime end = DateTime.Now.AddSeconds(30);
+			while (!done() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// A file starting with the given signature.
+		/// </summary>
+		string Db(string path, string head)
+		{
+			path = Path.Combine(dir, path);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			byte[] bytes = new byte[64];
+			Encoding.ASCII.GetBytes(head).CopyTo(bytes, 0);
+			File.WriteAllBytes(path, bytes);
+			return Path.GetDirectoryName(path);
+		}
+
+		/// <summary>
+		/// Runs act, closing each message box it shows; gives "caption: text" of each.
+		/// </summary>
+		static List<string> Boxes(Action act)
+		{
+			List<string> boxes = new List<string>();
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				List<Form> open = new List<Form>();
+				foreach (Form f in Application.OpenForms)
+				{
+					open.Add(f);
+				}
+				foreach (Form f in open)
+				{
+					if (f.GetType().Name == "MessageBoxForm")
+					{
+						boxes.Add(f.Text + ": " + F<string>(f, "msgbox_text"));
+						f.Close();
+					}
+				}
+			};
+			timer.Start();
+			act();
+			timer.Stop();
+			return boxes;
+		}
+
+		void Open()
+		{
+			form = new ChatNewEvidenceForm();
+			form.Show();
+			Pump(delegate { return F<ListView>(form, "listViewPlugins").Items.Count > 0 && form.Enabled; });
+		}
+
+		/// <summary>
+		/// Clicks a button of the tab that holds it.
+		/// </summary>
+		void Click(string tab, string button)
+		{
+			F<TabControl>(form, "tabControl1").SelectedTab = F<TabPage>(form, tab);
+			F<Button>(form, button).PerformClick();
+		}
+
+		void Search(string tab, string button)
+		{
+			Click(tab, button);
+			Pump(delegate { return F<Button>(form, "buttonOK").Enabled; });
+		}
+
+		List<string> Rows(string grid)
+		{
+			List<string> rows = new List<string>();
+			foreach (DataGridViewRow r in F<DataGridView>(form, grid).Rows)
+			{
+				if (r.Cells[1].Value != null)
+				{
+					rows.Add(r.Cells[0].Value + "|" + r.Cells[1].Value);
+				}
+			}
+			return rows;
+		}
+
+		/// <summary>
+		/// Searches a folder holding a Skype and a Miranda base and a plain file.
+		/// </summary>
+		string SearchFolder()
+		{
+			Db("ev/skype/bob/main.db", "SQLite format 3\0");
+			Db("ev/miranda/profile.dat", "Miranda ICQ DB");
+			Db("ev/docs/a.txt", "text");
+			Open();
+			F<TextBox>(form, "textBoxDest").Text = Path.Combine(dir, "ev");
+			Search("tabPagePath", "buttonSearch");
+			return Path.Combine(dir, "ev");
+		}
+
+		#endregion
+
+		[Fact]
+		public void TypesAreTheMessengersOfTheAgentsPlugins()
+		{
+			Open();
+			List<string> types = new List<string>();
+			foreach (ListViewItem item in F<ListView>(form, "listViewPlugins").Items)
+			{
+				types.Add(item.Text);
+			}
+			Assert.Equal(new string[] { "Hello", "ICQ 1999-2003a", "ICQ 2003b", "ICQ 6", "ICQ 7", "Miranda IM",
+				"MSN Messenger", "Skype", "Trillian", "Yahoo Messenger" }, types.ToArray());
+			Assert.True(F<ListView>(form, "listViewPlugins").Items[0].Selected);
+			Assert.Equal("Hello chat history (*.xml)", F<TextBox>(form, "textBoxInfo").Text);
+			Assert.Equal("Add chat evidence - Security", form.Text);
+		}
+
+		[Fact]
+		public void FolderSearchListsEachBaseWithItsType()
+		{
+			string ev = SearchFolder();
+			Assert.Equal(new string[] { "Miranda IM|" + ev + "/miranda", "Skype|" + ev + "/skype/bob" }, Rows("dataGridView").ToArray());
+			Assert.Equal("2 base(s) found.", F<Label>(form, "labelStatusPath").Text);
+			Assert.Equal(ev, Config.LastEvidenceFolder);
+		}
+
+		[Fact]
+		public void FolderBelowProfilesIsOfferedAsItsPluginsSource()
+		{
+			// A Yahoo archive is not a source by itself; its folder is, being below "Profiles".
+			string bob = Db("ev/Profiles/bob/20200101-bob.dat", "");
+			Open();
+			F<TextBox>(form, "textBoxDest").Text = Path.Combine(dir, "ev");
+			Search("tabPagePath", "buttonSearch");
+			Assert.Equal(new string[] { "Yahoo Messenger|" + bob }, Rows("dataGridView").ToArray());
+		}
+
+		[Fact]
+		public void EmptyOrMissingPathIsRefused()
+		{
+			Open();
+			F<TextBox>(form, "textBoxDest").Text = " ";
+			List<string> boxes = Boxes(delegate { Click("tabPagePath", "buttonSearch"); });
+			F<TextBox>(form, "textBoxDest").Text = Path.Combine(dir, "missing");
+			boxes.AddRange(Boxes(delegate { Click("tabPagePath", "buttonSearch"); }));
+			Assert.Equal(new string[] { "Warning: The path is empty.", "Error: The path does not exist." }, boxes.ToArray());
+			Assert.Empty(Rows("dataGridView"));
+		}
+
+		[Fact]
+		public void RegistrySearchListsTheBasesAtThePathsTheRegistryNames()
+		{
+			string ann = Db("appdata/Skype/ann/main.db", "SQLite format 3\0");
+			string mir = Db("mirandaapp/ann.dat", "Miranda ICQ DB");
+			List<Exception> errors = new List<Exception>();
+			ProcessExceptionDelegate onError = delegate(Exception ex) { errors.Add(ex); };
+			ExplorerManager.ProcessException += onError;
+			try
+			{
+				Registry.CurrentUser.DeleteSubKeyTree(ShellFolders, false);
+				Open();
+				Search("tabPageRegistry", "buttonStartReg");
+				Assert.Equal("Insufficient rights to open registry key with application data", errors[0].Message);
+				Assert.Equal("0 base(s) found.", F<Label>(form, "labelStatusReg").Text);
+
+				using (RegistryKey k = Registry.CurrentUser.CreateSubKey(ShellFolders))
+				{
+					k.SetValue("AppData", Path.Combine(dir, "appdata"));
+					k.SetValue("Local AppData", Path.Combine(dir, "local"));
+				}
+				using (RegistryKey k = Registry.CurrentUser.CreateSubKey(Run))
+				{
+					k.SetValue("Miranda IM", mir);
+				}
+				Search("tabPageRegistry", "buttonStartReg");
+				Assert.Equal(new string[] { "Skype|" + ann, "Miranda IM|" + mir }, Rows("dataGridViewReg").ToArray());
+				Assert.Equal("2 base(s) found.", F<Label>(form, "labelStatusReg").Text);
+				Assert.Single(errors);
+			}
+			finally
+			{
+				ExplorerManager.ProcessException -= onError;
+				Registry.CurrentUser.DeleteSubKeyTree(ShellFolders, false);
+				using (RegistryKey k = Registry.CurrentUser.CreateSubKey(Run))
+				{
+					k.DeleteValue("Miranda IM", false);
+				}
+			}
+		}
+
+		void MountFound(Log log)
+		{
+			F<TabControl>(form, "tabControl1").SelectedTab = F<TabPage>(form, "tabPagePath");
+			F<TabControl>(form, "tabControl1").Focus();
+			Application.DoEvents();
+			F<DataGridView>(form, "dataGridView").SelectAll();
+			Trace.Listeners.Add(log);
+			try
+			{
+				F<Button>(form, "buttonOK").PerformClick();
+				Pump(delegate { return form.Enabled; });
+			}
+			finally
+			{
+				Trace.Listeners.Remove(log);
+			}
+		}
+
+		[Fact]
+		public void OkMountsTheFoundBasesLogsEachAndCloses()
+		{
+			string ev = SearchFolder();
+			Log log = new Log();
+			MountFound(log);
+			Assert.Equal(DialogResult.OK, form.DialogResult);
+			List<string> names = new List<string>();
+			foreach (INode n in Model.MainModel.ActiveCase.CaseNode.Nodes)
+			{
+				names.Add(n.Name);
+			}
+			names.Sort();
+			Assert.Equal(new string[] { "bob", "miranda" }, names.ToArray());
+			string text = log.Text.ToString();
+			Assert.Contains("Added evidence bob\r\n    Source: " + ev + "/skype/bob\r\n    Mounted as: Skype\r\n    Mounted storages: chat/skype", text);
+			Assert.Contains("Added evidence miranda", text);
+		}
+
+		[Fact]
+		public void DialogStaysOpenWhenASourceIsNotMounted()
+		{
+			string ev = SearchFolder();
+			File.WriteAllText(Path.Combine(ev, "miranda/profile.dat"), "no longer a base");
+			Log log = new Log();
+			List<string> boxes = Boxes(delegate { MountFound(log); });
+			Assert.Equal(new string[] { "Warning: Some sources were not mounted; the log names them." }, boxes.ToArray());
+			Assert.Contains("These sources were not mounted:\n\t" + ev + "/miranda", log.Text.ToString());
+			Assert.Equal(DialogResult.None, form.DialogResult);
+			Assert.Single(Model.MainModel.ActiveCase.CaseNode.Nodes);
+		}
+	}
+
+}
