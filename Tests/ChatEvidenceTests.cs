@@ -81,14 +81,36 @@ namespace Tests
 			return Path.GetDirectoryName(path);
 		}
 
+		static T Find<T>(Control c, Predicate<T> match) where T : Control
+		{
+			T t = c as T;
+			if (t != null && match(t))
+			{
+				return t;
+			}
+			foreach (Control child in c.Controls)
+			{
+				t = Find<T>(child, match);
+				if (t != null)
+				{
+					return t;
+				}
+			}
+			return null;
+		}
+
 		/// <summary>
-		/// Runs act, closing each message box it shows; gives "caption: text" of each.
+		/// Runs act, closing each message box it shows and answering each file dialog with the
+		/// next of files (once the dialog has had a tick to list its folder); gives
+		/// "caption: text" of each message box.
 		/// </summary>
-		static List<string> Boxes(Action act)
+		static List<string> Boxes(Action act, params string[] files)
 		{
 			List<string> boxes = new List<string>();
+			Queue<string> answers = new Queue<string>(files);
+			List<Form> seen = new List<Form>();
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-			timer.Interval = 50;
+			timer.Interval = 300;
 			timer.Tick += delegate
 			{
 				List<Form> open = new List<Form>();
@@ -103,6 +125,12 @@ namespace Tests
 						boxes.Add(f.Text + ": " + F<string>(f, "msgbox_text"));
 						f.Close();
 					}
+					else if (f.GetType().Name == "DialogForm" && answers.Count > 0 && seen.Contains(f))
+					{
+						Find<ComboBox>(f, delegate(ComboBox c) { return c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown; }).Text = answers.Dequeue();
+						Find<Button>(f, delegate(Button b) { return b.Text == "Open"; }).PerformClick();
+					}
+					seen.Add(f);
 				}
 			};
 			timer.Start();
@@ -300,6 +328,34 @@ namespace Tests
 			Assert.Equal(DialogResult.None, form.DialogResult);
 			Assert.Single(Model.MainModel.ActiveCase.CaseNode.Nodes);
 		}
-	}
 
+		[Fact]
+		public void ChosenTypeMountsTheSourcesItsPluginAccepts()
+		{
+			string m = Db("m/me.dat", "Miranda ICQ DB");
+			Db("m/other.dat", "not a base");
+			Open();
+			foreach (ListViewItem item in F<ListView>(form, "listViewPlugins").Items)
+			{
+				item.Selected = item.Text == "Miranda IM";
+			}
+			Log log = new Log();
+			Trace.Listeners.Add(log);
+			try
+			{
+				List<string> boxes = Boxes(delegate { F<Button>(form, "buttonOK").PerformClick(); }, m + "/other.dat");
+				Assert.Equal(new string[] { "Warning: " + m + "/other.dat is not a source of type Miranda IM." }, boxes.ToArray());
+				Assert.Empty(Model.MainModel.ActiveCase.CaseNode.Nodes);
+				Boxes(delegate { F<Button>(form, "buttonOK").PerformClick(); }, m + "/me.dat");
+				Pump(delegate { return form.DialogResult == DialogResult.OK; });
+			}
+			finally
+			{
+				Trace.Listeners.Remove(log);
+			}
+			Assert.Equal(DialogResult.OK, form.DialogResult);
+			Assert.Equal("me.dat", Model.MainModel.ActiveCase.CaseNode.Nodes[0].Name);
+			Assert.Contains("Added evidence me.dat\r\n    Source: " + m + "/me.dat\r\n    Mounted as: Miranda IM", log.Text.ToString());
+		}
+	}
 }
