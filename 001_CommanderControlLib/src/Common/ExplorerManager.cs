@@ -1,9 +1,10 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using P2CModel.Model;
+using P2CModel.Nodes.Storage.NEMX;
 using P2CModel.NodesLogic;
+using P2CModel.Tasks;
 using UtilsLib.Generic;
 
 namespace Common
@@ -17,9 +18,9 @@ namespace Common
 	public delegate void StartIndexingDelegate(INodeCollection nodes, object indexingOptions);
 	public delegate void ExportDataDelegate(INode node, INodeCollection nodes);
 	public delegate void EnableExportDelegate(bool enable);
-	public delegate void ExportSearchResultsDelegate(IList results);
+	public delegate void ExportSearchResultsDelegate(List<SearchResultData> results);
 	public delegate void TextDelegate(string text);
-	public delegate void NodeParametersDelegate(INode node, Dictionary<string, string> param);
+	public delegate void NodeParametersDelegate(NEMX_MessageNode node, Dictionary<string, string> param);
 	public delegate void SelectChatMessageDelegate(IChatMessageNode node, Dictionary<string, string> param);
 	public delegate void NodeNavigationFinishedDelegate(object sender, INode node, Dictionary<string, string> param);
 	public delegate void PropertiesSelectExifItemDelegate(string category, string name);
@@ -182,10 +183,7 @@ namespace Common
 			}
 		}
 
-		/// <summary>
-		/// results holds the search results (SearchResultData) to export.
-		/// </summary>
-		public static void OnExportSearchResults(IList results)
+		public static void OnExportSearchResults(List<SearchResultData> results)
 		{
 			ExportSearchResultsDelegate handler = ExportSearchResults;
 			if (handler != null)
@@ -206,7 +204,7 @@ namespace Common
 		/// <summary>
 		/// node is the mail message reached by navigation; param holds the URL's parameters.
 		/// </summary>
-		public static void OnParseMailContentParametersWithSelect(INode node, Dictionary<string, string> param)
+		public static void OnParseMailContentParametersWithSelect(NEMX_MessageNode node, Dictionary<string, string> param)
 		{
 			NodeParametersDelegate handler = ParseMailContentParametersWithSelect;
 			if (handler != null)

@@ -1886,7 +1886,7 @@ namespace CommanderControlLib.Controls.Search
 
                                     BeginInvoke(new ThreadStart(Inv_SetPageCompleted));
                                 }
-                                else if (counter >= itemsOnPage - 1)
+                                else if (counter >= itemsOnPage)
                                 {
                                     lock (pageCompleted)
                                     {
@@ -2756,7 +2756,7 @@ namespace CommanderControlLib.Controls.Search
                 string accepted = searchResultNode.Data.Url;
                 if (!url.StartsWith(accepted))
                 {
-                    throw new ArgumentException(string.Format("Invalid child URL={0} for parent URL={1}", accepted, url));
+                    throw new ArgumentException(string.Format("Invalid child URL={0} for parent URL={1}", url, accepted));
                 }
                 urlEndingOutput.Value = url.Substring(accepted.Length);
                 url = accepted;
