@@ -53,12 +53,12 @@ namespace Tests
 			public override void WriteLine(string message) { lock (Text) Text.AppendLine(message); }
 		}
 
-		static T F<T>(object o, string name)
+		internal static T F<T>(object o, string name)
 		{
 			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 
-		static void Pump(Func<bool> done)
+		internal static void Pump(Func<bool> done)
 		{
 			DateTime end = DateTime.Now.AddSeconds(30);
 			while (!done() && DateTime.Now < end)
@@ -82,7 +82,7 @@ namespace Tests
 			return Path.GetDirectoryName(path);
 		}
 
-		static T Find<T>(Control c, Predicate<T> match) where T : Control
+		internal static T Find<T>(Control c, Predicate<T> match) where T : Control
 		{
 			T t = c as T;
 			if (t != null && match(t))

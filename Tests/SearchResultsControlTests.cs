@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using cmn.Interfaces.CaseDB.Bookmark;
@@ -81,17 +80,12 @@ namespace Tests
 
 		static T F<T>(object o, string name)
 		{
-			return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+			return ChatEvidenceTests.F<T>(o, name);
 		}
 
 		static void Pump(Func<bool> done)
 		{
-			DateTime end = DateTime.Now.AddSeconds(30);
-			while (!done() && DateTime.Now < end)
-			{
-				Application.DoEvents();
-				Thread.Sleep(20);
-			}
+			ChatEvidenceTests.Pump(done);
 			Assert.True(done());
 		}
 
@@ -181,23 +175,6 @@ namespace Tests
 			timer.Start();
 			act();
 			timer.Stop();
-		}
-
-		static Control Find(Control c, Predicate<Control> match)
-		{
-			if (match(c))
-			{
-				return c;
-			}
-			foreach (Control child in c.Controls)
-			{
-				Control found = Find(child, match);
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return null;
 		}
 
 		static void ChooseFolder(Form f, BookmarkFolderNode folder)
@@ -333,8 +310,8 @@ namespace Tests
 			string xml = Path.Combine(dir, "results.xml");
 			Answer(delegate { Menu("miSaveToFile"); }, delegate(Form f)
 			{
-				Find(f, delegate(Control c) { return c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown; }).Text = xml;
-				((Button)Find(f, delegate(Control c) { return c is Button && c.Text == "Save"; })).PerformClick();
+				ChatEvidenceTests.Find<ComboBox>(f, delegate(ComboBox c) { return c.DropDownStyle == ComboBoxStyle.DropDown; }).Text = xml;
+				ChatEvidenceTests.Find<Button>(f, delegate(Button b) { return b.Text == "Save"; }).PerformClick();
 			});
 			XmlDocument doc = new XmlDocument();
 			doc.Load(xml);
