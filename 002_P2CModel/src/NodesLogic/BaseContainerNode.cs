@@ -80,6 +80,15 @@ namespace P2CModel.NodesLogic
 		}
 
 		/// <summary>
+		/// Only a CheckableNode can be checked; any other node stays unchecked.
+		/// </summary>
+		public virtual bool IsChecked
+		{
+			get { return false; }
+			set { }
+		}
+
+		/// <summary>
 		/// The reader is kept before it reads, so a read that the reading itself asks for again
 		/// returns at once.
 		/// </summary>

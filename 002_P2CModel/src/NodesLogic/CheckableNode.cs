@@ -12,7 +12,7 @@ namespace P2CModel.NodesLogic
 		{
 		}
 
-		public virtual bool IsChecked
+		public override bool IsChecked
 		{
 			get { return isChecked; }
 			set { isChecked = value; }

@@ -22,6 +22,10 @@ namespace P2CModel.NodesLogic
 		INodeCollection Nodes { get; }
 		NodeCategory Category { get; }
 		PropertyBag PropertyBag { get; }
+		/// <summary>
+		/// Whether the node is taken into a report.
+		/// </summary>
+		bool IsChecked { get; set; }
 		void Read();
 	}
 }

@@ -22,5 +22,13 @@ namespace UtilsLib.Generic
 		{
 			return objRef.value;
 		}
+
+		/// <summary>
+		/// Not the flag held: !res for an ObjectRef&lt;bool&gt;.
+		/// </summary>
+		public static bool operator !(ObjectRef<T> objRef)
+		{
+			return !(bool)(object)objRef.value;
+		}
 	}
 }
