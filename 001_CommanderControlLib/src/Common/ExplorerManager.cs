@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using P2CModel.Model;
+using P2CModel.Nodes.Types;
 using P2CModel.NodesLogic;
 using UtilsLib.Generic;
 
@@ -14,7 +15,7 @@ namespace Common
 	public delegate void NodesDelegate(INodeCollection nodes);
 	public delegate void NodeDelegate(INode node);
 	public delegate void SaveCaseAsDelegate(ObjectRef<bool> result);
-	public delegate void StartIndexingDelegate(INodeCollection nodes, object indexingOptions);
+	public delegate void StartIndexingDelegate(INodeCollection nodes, IndexingOptions indexingOptions);
 	public delegate void ExportDataDelegate(INode node, INodeCollection nodes);
 	public delegate void EnableExportDelegate(bool enable);
 	public delegate void ExportSearchResultsDelegate(IList results);
@@ -111,7 +112,11 @@ namespace Common
 			}
 		}
 
-		public static void OnStartIndexing(INodeCollection nodes, object indexingOptions)
+		/// <summary>
+		/// nodes are the nodes to index, indexingOptions what the file sorting wizard chose; the
+		/// handler starts the indexing of the nodes with those options.
+		/// </summary>
+		public static void OnStartIndexing(INodeCollection nodes, IndexingOptions indexingOptions)
 		{
 			StartIndexingDelegate handler = StartIndexing;
 			if (handler != null)

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Common;
 using UtilsLib;
 using P2CModel.NodesLogic;
-using P2CModel.Nodes.Lists;
 using P2CModel.Nodes.Types;
 using P2CModel.Model;
 using CommanderControlLib.Forms;

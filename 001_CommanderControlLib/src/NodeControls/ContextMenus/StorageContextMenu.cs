@@ -125,6 +125,36 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                 }
                 this.multiSelectItems.Add(this.menuItemAcquire);
             }
+
+            // Indexing, hash lists, the skip list and virtual folders, each for the nodes it serves.
+            this.storageFolderNode = node as StorageFolderNode;
+            StorageNode storageNode = node as StorageNode;
+            if (storageNode != null && storageNode.CanBeIndexed)
+            {
+                this.contextMenu.Items.Add(new ToolStripSeparator());
+                AddItem("StorageContextMenu.StartIndexing", "indexing", new EventHandler(this.StartIndexing), true);
+                AddItem("StorageContextMenu.ClearIndexing", "clearindexing", new EventHandler(this.ClearIndexing), true);
+                if (storageNode.IsContainer)
+                    AddItem("StorageContextMenu.ShowSortedFiles", "sortedfiles", new EventHandler(this.ShowSortedFiles), false);
+                if (storageNode.IndexResult != null || storageNode.IsContainer)
+                    AddItem("IndexResultContextMenu.AddMd5File", "addmd5", new EventHandler(this.AddMd5), true);
+            }
+            if (storageNode != null && storageNode.MountPointNode != null && storageNode.MountPointNode.PluginId != null
+                && SkipablePlugins.ContainsKey(storageNode.MountPointNode.PluginId))
+                AddItem("StorageContextMenu.AddToSkipList", "skiplist", new EventHandler(this.AddToSkipListClick), true);
+            if (this.storageFolderNode != null && this.storageFolderNode.AllowVFM)
+            {
+                AddItem("StorageContextMenu.MountVirtualFolder", "mount", new EventHandler(this.MountVirtualFolder), false);
+                AddItem("StorageContextMenu.RemoveVirtualFolder", "unmount", new EventHandler(this.RemoveVirtualFolder), false);
+            }
+        }
+
+        private void AddItem(string header, string image, EventHandler handler, bool multiSelect)
+        {
+            ToolStripMenuItem item = new ToolStripMenuItem(Common.ResourceManager.GetHeader(header), Common.ImageKeeper.GetImage(image), handler);
+            this.contextMenu.Items.Add(item);
+            if (multiSelect)
+                this.multiSelectItems.Add(item);
         }
 
         /// <summary>
