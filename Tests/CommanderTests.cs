@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Tests
+{
+	[Collection("Model")]
+	public class CommanderTests : IDisposable
+	{
+		private string dir = Path.Combine(Path.GetTempPath(), "start" + Guid.NewGuid().ToString("N"));
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
+		}
+
+		[Fact]
+		public void StartOpensTheCaseAndShowsItsTree()
+		{
+			string caseFolder = Path.Combine(dir, "case");
+			NodesTests.Mount(caseFolder, NodesTests.MakeEvidence(dir));
+			P2CModel.Model.Model.MainModel.ActiveCase.Save();
+			string[] shown = null;
+			EventHandler idle = null;
+			idle = delegate
+			{
+				Application.Idle -= idle;
+				Form form = Application.OpenForms[0];
+				TreeView tree = ChatEvidenceTests.F<TreeView>(form, "tree");
+				TreeNode evidence = tree.Nodes[0].Nodes[0];
+				evidence.Expand();
+				evidence.Nodes[0].Expand();
+				tree.SelectedNode = evidence.Nodes[0];
+				ListView grid = ChatEvidenceTests.F<ListView>(form, "grid");
+				shown = new string[] { tree.Nodes[0].Text, evidence.Text, evidence.Nodes[0].Nodes.Count.ToString(), grid.Items.Count.ToString() };
+				form.Close();
+			};
+			Application.Idle += idle;
+			Commander.Program.Main(new string[] { caseFolder });
+			Assert.Equal(new string[] { "case", "evidence", "4", "4" }, shown);
+		}
+	}
+}
