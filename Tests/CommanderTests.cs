@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
+using P2CModel.Utils;
 using Xunit;
 
 namespace Tests
@@ -12,7 +14,10 @@ namespace Tests
 
 		public void Dispose()
 		{
-			Directory.Delete(dir, true);
+			if (Directory.Exists(dir))
+			{
+				Directory.Delete(dir, true);
+			}
 		}
 
 		[Fact]
@@ -39,6 +44,21 @@ namespace Tests
 			Application.Idle += idle;
 			Commander.Program.Main(new string[] { caseFolder });
 			Assert.Equal(new string[] { "case", "evidence", "4", "4" }, shown);
+		}
+
+		/// <summary>
+		/// A drive below the threshold is reported once, not at every poll.
+		/// </summary>
+		[Fact]
+		public void LowDiskSpaceIsReportedOnceADrop()
+		{
+			FreeSpaceMonitor monitor = new FreeSpaceMonitor(1L << 40, 20);
+			int reported = 0;
+			monitor.LowDiskSpace += delegate(char letter) { Interlocked.Increment(ref reported); };
+			monitor.AddMonitoringDrive(Path.GetPathRoot(dir)[0]);
+			Thread.Sleep(500);
+			monitor.RemoveMonitoringDrive(Path.GetPathRoot(dir)[0]);
+			Assert.Equal(1, reported);
 		}
 	}
 }
