@@ -1,4 +1,3 @@
-using System;
 using P2CModel.Resources;
 using UtilsLib.PropertyUtils;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using P2CModel.NativeWrappers;
 using P2CModel.Nodes.Storage.Case;

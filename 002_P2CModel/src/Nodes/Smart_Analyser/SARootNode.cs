@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using P2CModel.NativeWrappers;
 using P2CModel.Nodes.Smart_Analyser.AdvancedSaFactories;
 using P2CModel.NodesLogic;
