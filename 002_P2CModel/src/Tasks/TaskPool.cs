@@ -9,7 +9,6 @@ namespace P2CModel.Tasks
 	/// </summary>
 	public class TaskPool
 	{
-		private List<ITask> tasks = new List<ITask>();
 		private Dictionary<ITask, Thread> threads = new Dictionary<ITask, Thread>();
 
 		public void Add(ITask task)
@@ -19,13 +18,12 @@ namespace P2CModel.Tasks
 
 		public void Add(ITask[] newTasks)
 		{
-			lock (tasks)
+			lock (threads)
 			{
 				foreach (ITask task in newTasks)
 				{
 					Thread thread = new Thread(new ThreadStart(task.Run));
 					thread.IsBackground = true;
-					tasks.Add(task);
 					threads.Add(task, thread);
 					thread.Start();
 				}
@@ -38,7 +36,7 @@ namespace P2CModel.Tasks
 		public void Stop(ITask task)
 		{
 			Thread thread;
-			lock (tasks)
+			lock (threads)
 			{
 				threads.TryGetValue(task, out thread);
 			}
@@ -55,9 +53,8 @@ namespace P2CModel.Tasks
 		public void Delete(ITask task)
 		{
 			Stop(task);
-			lock (tasks)
+			lock (threads)
 			{
-				tasks.Remove(task);
 				threads.Remove(task);
 			}
 			task.Dispose();
@@ -65,9 +62,9 @@ namespace P2CModel.Tasks
 
 		public ITask FindTaskByID(int id)
 		{
-			lock (tasks)
+			lock (threads)
 			{
-				foreach (ITask task in tasks)
+				foreach (ITask task in threads.Keys)
 				{
 					if (task.Id == id)
 					{
