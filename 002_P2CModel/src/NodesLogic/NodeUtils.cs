@@ -1,4 +1,3 @@
-using System;
 using P2CModel.NativeWrappers;
 using P2CModel.Nodes.Storage.Case;
 
@@ -27,17 +26,7 @@ namespace P2CModel.NodesLogic
 			{
 				return null;
 			}
-			lock (caseNode.Nodes)
-			{
-				foreach (INode node in caseNode.Nodes)
-				{
-					if (string.Equals(node.URLName, parts[1], StringComparison.OrdinalIgnoreCase))
-					{
-						return node as MountPointNode;
-					}
-				}
-			}
-			return null;
+			return URLNavigator.FindChild(caseNode, parts[1]) as MountPointNode;
 		}
 	}
 }

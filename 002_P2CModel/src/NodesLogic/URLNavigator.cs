@@ -132,7 +132,7 @@ namespace P2CModel.NodesLogic
 			stopped = true;
 		}
 
-		private static INode FindChild(INode node, string urlName)
+		internal static INode FindChild(INode node, string urlName)
 		{
 			node.Read();
 			lock (node.Nodes)

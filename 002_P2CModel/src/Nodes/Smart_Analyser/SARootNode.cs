@@ -47,24 +47,11 @@ namespace P2CModel.Nodes.Smart_Analyser
 			INode current = root;
 			foreach (string part in path.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries))
 			{
-				current.Read();
-				INode found = null;
-				lock (current.Nodes)
-				{
-					foreach (INode child in current.Nodes)
-					{
-						if (string.Equals(child.Name, part, StringComparison.OrdinalIgnoreCase))
-						{
-							found = child;
-							break;
-						}
-					}
-				}
-				if (found == null)
+				current = URLNavigator.FindChild(current, part);
+				if (current == null)
 				{
 					return null;
 				}
-				current = found;
 			}
 			return current;
 		}
