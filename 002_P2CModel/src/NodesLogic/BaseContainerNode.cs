@@ -1,3 +1,5 @@
+using System;
+using System.ComponentModel;
 using P2CModel.Resources;
 using UtilsLib.PropertyUtils;
 
@@ -104,6 +106,17 @@ namespace P2CModel.NodesLogic
 		}
 
 		#endregion
+
+		/// <summary>
+		/// A read-only property headed by the resource header; a null value is shown as a string.
+		/// </summary>
+		internal static PropertySpec CreateReadOnlyProperty(string header, string category, object val)
+		{
+			PropertySpec propSpec = new PropertySpec(resourceManager.GetHeader(header),
+				val == null ? typeof(string) : val.GetType(), category, "", val);
+			propSpec.Attributes = new Attribute[] { new ReadOnlyAttribute(true) };
+			return propSpec;
+		}
 
 		public bool IsDisposed
 		{

@@ -1,5 +1,3 @@
-using System;
-using System.ComponentModel;
 using P2CModel.NativeWrappers;
 using P2CModel.Nodes.Storage.Case;
 using P2CModel.Nodes.Types;
@@ -171,12 +169,7 @@ namespace P2CModel.NodesLogic
 		/// </summary>
 		protected virtual PropertySpec CreatePropertySpec(string propertyName, string category, object val)
 		{
-			PropertySpec propSpec = new PropertySpec(
-				resourceManager.GetHeader(PropertyResourcePrefics + propertyName),
-				val == null ? typeof(string) : val.GetType(),
-				category, "", val);
-			propSpec.Attributes = new Attribute[] { new ReadOnlyAttribute(true) };
-			return propSpec;
+			return CreateReadOnlyProperty(PropertyResourcePrefics + propertyName, category, val);
 		}
 
 		protected override IReader CreateReader()

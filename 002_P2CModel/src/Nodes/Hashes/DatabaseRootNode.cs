@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using cmn.Interfaces.CaseDB;
 using P2CModel.NodesLogic;
 using UtilsLib.PropertyUtils;
@@ -51,19 +50,12 @@ namespace P2CModel.Nodes.Hashes
 				string category = resourceManager.GetHeader("Properties.Category.General");
 				lock (provider.SyncTaskData)
 				{
-					bag.Properties.Add(CreatePropertySpec("Properties.HashList.Name", category, list.Name));
-					bag.Properties.Add(CreatePropertySpec("Properties.HashList.Count", category, list.Hashes.Count));
-					bag.Properties.Add(CreatePropertySpec("Properties.HashList.LastModified", category, list.LastModified));
+					bag.Properties.Add(CreateReadOnlyProperty("Properties.HashList.Name", category, list.Name));
+					bag.Properties.Add(CreateReadOnlyProperty("Properties.HashList.Count", category, list.Hashes.Count));
+					bag.Properties.Add(CreateReadOnlyProperty("Properties.HashList.LastModified", category, list.LastModified));
 				}
 				return bag;
 			}
-		}
-
-		private static PropertySpec CreatePropertySpec(string header, string category, object val)
-		{
-			PropertySpec propSpec = new PropertySpec(resourceManager.GetHeader(header), val.GetType(), category, "", val);
-			propSpec.Attributes = new Attribute[] { new ReadOnlyAttribute(true) };
-			return propSpec;
 		}
 
 		/// <summary>

@@ -1,5 +1,3 @@
-using System;
-using System.ComponentModel;
 using P2CModel.NodesLogic;
 using UtilsLib.PropertyUtils;
 
@@ -43,19 +41,12 @@ namespace P2CModel.Nodes.Smart_Analyser
 			{
 				string category = resourceManager.GetHeader("Properties.Category.SmartAnalyser");
 				PropertyBag bag = new PropertyBag();
-				bag.Properties.Add(CreateProperty("Properties.SmartAnalyser.detector", category, commonData.DetectorName));
-				bag.Properties.Add(CreateProperty("Properties.SmartAnalyser.path", category, data.Url));
-				bag.Properties.Add(CreateProperty("Properties.SmartAnalyser.status", category,
+				bag.Properties.Add(CreateReadOnlyProperty("Properties.SmartAnalyser.detector", category, commonData.DetectorName));
+				bag.Properties.Add(CreateReadOnlyProperty("Properties.SmartAnalyser.path", category, data.Url));
+				bag.Properties.Add(CreateReadOnlyProperty("Properties.SmartAnalyser.status", category,
 					resourceManager.GetHeader("Properties.SmartAnalyser.status_" + data.ExistStatus)));
 				return bag;
 			}
-		}
-
-		private static PropertySpec CreateProperty(string key, string category, string value)
-		{
-			PropertySpec propSpec = new PropertySpec(resourceManager.GetHeader(key), typeof(string), category, "", value);
-			propSpec.Attributes = new Attribute[] { new ReadOnlyAttribute(true) };
-			return propSpec;
 		}
 
 		protected override IReader CreateReader()
