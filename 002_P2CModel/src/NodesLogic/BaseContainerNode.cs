@@ -166,10 +166,16 @@ namespace P2CModel.NodesLogic
 			reader = null;
 		}
 
+		/// <summary>
+		/// A read under way sees the node disposed, stops and ends before the children go.
+		/// </summary>
 		public virtual void Dispose()
 		{
 			disposed = true;
-			DisposeChilds();
+			lock (synchNodesReaded)
+			{
+				DisposeChilds();
+			}
 		}
 	}
 
