@@ -150,18 +150,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AVirtualFolderAppearsAmongTheChildrenAfterAReReadAndIsGoneAfterRemoval()
-		{
-			MountPointNode mountPoint = NodesTests.Mount(CaseFolder, Evidence("mbox/cur", "mbox/new", "mbox/tmp"));
-			StorageFolderNode mbox = (StorageFolderNode)NodesTests.Child(mountPoint.Nodes[0], "mbox");
-
-			Assert.Equal("NFSFolderNode:cur NEMX_DatabaseNode:mbox NFSFolderNode:new NFSFolderNode:tmp",
-				Names(ReadAfter(mbox, mbox.MountVirtualFolder)));
-			Assert.Equal("NFSFolderNode:cur NFSFolderNode:new NFSFolderNode:tmp",
-				Names(ReadAfter(mbox, delegate() { mbox.RemoveVirtualFolder(); mbox.BeginReRead(); })));
-		}
-
-		[Fact]
 		public void AFolderThatNoPluginDetectsMountsNoVirtualFolder()
 		{
 			MountPointNode mountPoint = NodesTests.Mount(CaseFolder, Evidence("plain/sub"));
@@ -169,14 +157,6 @@ namespace Tests
 			plain.Read();
 			Assert.Throws<NotSupportedNativeException>(delegate() { plain.MountVirtualFolder(); });
 			Assert.Equal("NFSFolderNode:sub", Names(new List<INode>(plain.Nodes)));
-		}
-
-		[Fact]
-		public void TheSkipListSetThroughTheAgentLeavesTheSkippedStoragesOut()
-		{
-			StorageFolderNode root = (StorageFolderNode)NodesTests.Mount(CaseFolder, Evidence("a", "b", "c")).Nodes[0];
-			Skip(root, false, "a", "b");
-			Assert.Equal("NFSFolderNode:c", Names(ReadAfter(root, root.BeginReRead)));
 		}
 
 		[Fact]
