@@ -63,11 +63,6 @@ namespace P2CModel.Tasks
 			set { subUrls = value; }
 		}
 
-		public string Serialize()
-		{
-			return Serializer<SearchResultData>.Serialize(this);
-		}
-
 		public static SearchResultData Deserialize(string data)
 		{
 			return Serializer<SearchResultData>.Deserialize(data);

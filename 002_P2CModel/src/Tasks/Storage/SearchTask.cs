@@ -4,6 +4,7 @@ using System.Text;
 using cmn.Interfaces.CaseDB;
 using P2CModel.NativeWrappers;
 using P2CModel.NodesLogic;
+using UtilsLib.Utills;
 
 namespace P2CModel.Tasks.Storage
 {
@@ -189,7 +190,7 @@ namespace P2CModel.Tasks.Storage
 			{
 				return;
 			}
-			result.Id = provider.AddTaskData(Id, result.Serialize()).Id;
+			result.Id = provider.AddTaskData(Id, Serializer<SearchResultData>.Serialize(result)).Id;
 			hitsCount += hits;
 			count++;
 			SearchResultDelegate handler = SearchResultsAdded;
