@@ -132,6 +132,9 @@ namespace P2CModel.NodesLogic
 			stopped = true;
 		}
 
+		/// <summary>
+		/// The child of the node, read first, with this URL name in any case; null when none.
+		/// </summary>
 		internal static INode FindChild(INode node, string urlName)
 		{
 			node.Read();
