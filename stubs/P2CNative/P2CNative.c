@@ -889,15 +889,10 @@ EXPORT Error *GetString_IStorage(Storage *s, int which, StringFn receiver)
 	return NULL;
 }
 
-EXPORT Error *GetInfo_IStorage(Storage *s, int *variantType, int *hasChildren)
+EXPORT Error *GetInfo_IStorage(Storage *s, int *variantType)
 {
-	char **names;
-	int n;
 	CHECK(s, K_STORAGE);
-	n = list_children(s, &names);
-	free_names(names, n);
 	*variantType = s->isDir ? 0 : 1;
-	*hasChildren = n > 0;
 	return NULL;
 }
 
@@ -1194,13 +1189,6 @@ EXPORT Error *Read_IStream(Stream *st, unsigned char *buffer, int offset, int co
 		return fail_errno("cannot read", st->name);
 	st->pos += n;
 	*read = (int)n;
-	return NULL;
-}
-
-EXPORT Error *GetPosition_IStream(Stream *st, int64_t *position)
-{
-	CHECK(st, K_STREAM);
-	*position = st->pos;
 	return NULL;
 }
 

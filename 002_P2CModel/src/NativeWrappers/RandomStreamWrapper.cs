@@ -4,14 +4,11 @@ using System.Runtime.InteropServices;
 namespace P2CModel.NativeWrappers
 {
 	/// <summary>
-	/// A stream whose position can be read and set.
+	/// A stream whose position can be set.
 	/// </summary>
 	public class RandomStreamWrapper : StreamWrapper
 	{
 		#region ----------------------- Native calls --------------------
-
-		[DllImport("P2CNative")]
-		static extern IntPtr GetPosition_IStream(IntPtr self, out long position);
 
 		[DllImport("P2CNative")]
 		static extern IntPtr Seek_IStream(IntPtr self, long position);
@@ -23,14 +20,11 @@ namespace P2CModel.NativeWrappers
 		{
 		}
 
+		/// <summary>
+		/// Where the next Read starts.
+		/// </summary>
 		public long Position
 		{
-			get
-			{
-				long position;
-				BaseNativeException.Dispatch(GetPosition_IStream(Self, out position));
-				return position;
-			}
 			set
 			{
 				BaseNativeException.Dispatch(Seek_IStream(Self, value));

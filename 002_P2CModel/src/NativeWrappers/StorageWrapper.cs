@@ -22,7 +22,7 @@ namespace P2CModel.NativeWrappers
 		static extern IntPtr GetString_IStorage(IntPtr self, int which, StringReceiverHandler receiver);
 
 		[DllImport("P2CNative")]
-		static extern IntPtr GetInfo_IStorage(IntPtr self, out int variantType, out int hasChildren);
+		static extern IntPtr GetInfo_IStorage(IntPtr self, out int variantType);
 
 		[DllImport("P2CNative")]
 		static extern IntPtr EnumStorages_IStorage(IntPtr self, IntPtr observer);
@@ -94,20 +94,8 @@ namespace P2CModel.NativeWrappers
 			get
 			{
 				int variantType;
-				int hasChildren;
-				BaseNativeException.Dispatch(GetInfo_IStorage(Self, out variantType, out hasChildren));
+				BaseNativeException.Dispatch(GetInfo_IStorage(Self, out variantType));
 				return (StorageVariantType)variantType;
-			}
-		}
-
-		public bool HasChildren
-		{
-			get
-			{
-				int variantType;
-				int hasChildren;
-				BaseNativeException.Dispatch(GetInfo_IStorage(Self, out variantType, out hasChildren));
-				return hasChildren != 0;
 			}
 		}
 
