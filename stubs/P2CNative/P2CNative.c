@@ -529,39 +529,30 @@ static int source_accepted(const char *path, int plugin)
 
 /* ------------------------------------------------------------------ connection and helpers */
 
-typedef struct Connection Connection;
-typedef struct { Obj h; Connection *conn; } Processor;
-
-struct Connection {
-	Obj h;
-	char *address;
-	int port;
-	Processor storage, agent, detectors, exporter;
-};
-
-typedef struct { Obj h; Connection *conn; } Context;
+typedef struct { Obj h; } Processor;
+typedef struct { Obj h; Processor storage, agent, detectors, exporter; } Connection;
+typedef struct { Obj h; } Context;
 typedef struct { Obj h; FoundFn found; ProgressFn progress; FinishedFn finished; } Observer;
 typedef struct { Obj h; } Container;
 
+/* A connection lives as long as the process. */
 EXPORT Error *Connect_IConnection(const wchar16 *address, int port, void **out)
 {
 	unsigned char addr[16];
 	char *a = to8(address);
 	Connection *c;
-	if (!a || (inet_pton(AF_INET, a, addr) != 1 && inet_pton(AF_INET6, a, addr) != 1) || port <= 0 || port > 65535) {
-		Error *e = fail(E_OPEN_FAILED, "cannot connect to '%s' port %d: not an address", a ? a : "", port);
-		free(a);
+	Error *e = NULL;
+	if (!a || (inet_pton(AF_INET, a, addr) != 1 && inet_pton(AF_INET6, a, addr) != 1) || port <= 0 || port > 65535)
+		e = fail(E_OPEN_FAILED, "cannot connect to '%s' port %d: not an address", a ? a : "", port);
+	free(a);
+	if (e)
 		return e;
-	}
 	c = calloc(1, sizeof(Connection));
 	c->h.kind = K_CONNECTION;
-	c->address = a;
-	c->port = port;
 	c->storage.h.kind = K_STORAGE_PROC;
 	c->agent.h.kind = K_AGENT_PROC;
 	c->detectors.h.kind = K_DETECTORS;
 	c->exporter.h.kind = K_EXPORT_PROC;
-	c->storage.conn = c->agent.conn = c->detectors.conn = c->exporter.conn = c;
 	*out = c;
 	return NULL;
 }
@@ -587,7 +578,6 @@ EXPORT Error *Create_IUserContext(Connection *c, void **out)
 	CHECK(c, K_CONNECTION);
 	x = calloc(1, sizeof(Context));
 	x->h.kind = K_CONTEXT;
-	x->conn = c;
 	*out = x;
 	return NULL;
 }
@@ -1669,13 +1659,10 @@ EXPORT void Release_IUnknown(Obj *o)
 		free(st->name);
 		break;
 	}
-	case K_CONNECTION:
-		free(((Connection *)o)->address);
-		break;
 	case K_CONTEXT: case K_OBSERVER: case K_CONTAINER:
 		break;
 	default:
-		return;   /* processors belong to their connection; unknown pointers are left alone */
+		return;   /* connections and their processors stay; unknown pointers are left alone */
 	}
 	o->kind = 0;
 	free(o);

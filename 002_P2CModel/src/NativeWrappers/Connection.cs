@@ -4,9 +4,9 @@ using System.Runtime.InteropServices;
 namespace P2CModel.NativeWrappers
 {
 	/// <summary>
-	/// A connection to an engine agent and the processors it hands out.
+	/// A connection to an engine agent and the processors it hands out, which live as long as it.
 	/// </summary>
-	public class Connection : IDisposable
+	public class Connection
 	{
 		#region ----------------------- Native calls --------------------
 
@@ -16,9 +16,6 @@ namespace P2CModel.NativeWrappers
 
 		[DllImport("P2CNative")]
 		static extern IntPtr GetProcessor_IConnection(IntPtr self, int which, out IntPtr processor);
-
-		[DllImport("P2CNative")]
-		static extern void Release_IUnknown(IntPtr self);
 
 		#endregion
 
@@ -40,6 +37,10 @@ namespace P2CModel.NativeWrappers
 			BaseNativeException.Dispatch(Connect_IConnection(ipAddress, port, out self));
 			this.ipAddress = ipAddress;
 			this.port = port;
+			storageProcessor = new StorageProcessor(GetProcessor(0));
+			agentInfoProcessor = new AgentInfoProcessor(GetProcessor(1));
+			streamDetectorManager = new StreamDetectorManager(GetProcessor(2));
+			exportProcessor = new ExportProcessor(GetProcessor(3));
 		}
 
 		/// <summary>
@@ -77,54 +78,22 @@ namespace P2CModel.NativeWrappers
 
 		public StorageProcessor StorageProcessor
 		{
-			get
-			{
-				lock (this)
-				{
-					if (storageProcessor == null)
-						storageProcessor = new StorageProcessor(GetProcessor(0));
-					return storageProcessor;
-				}
-			}
+			get { return storageProcessor; }
 		}
 
 		public AgentInfoProcessor AgentInfoProcessor
 		{
-			get
-			{
-				lock (this)
-				{
-					if (agentInfoProcessor == null)
-						agentInfoProcessor = new AgentInfoProcessor(GetProcessor(1));
-					return agentInfoProcessor;
-				}
-			}
+			get { return agentInfoProcessor; }
 		}
 
 		public StreamDetectorManager StreamDetectorManager
 		{
-			get
-			{
-				lock (this)
-				{
-					if (streamDetectorManager == null)
-						streamDetectorManager = new StreamDetectorManager(GetProcessor(2));
-					return streamDetectorManager;
-				}
-			}
+			get { return streamDetectorManager; }
 		}
 
 		public ExportProcessor ExportProcessor
 		{
-			get
-			{
-				lock (this)
-				{
-					if (exportProcessor == null)
-						exportProcessor = new ExportProcessor(GetProcessor(3));
-					return exportProcessor;
-				}
-			}
+			get { return exportProcessor; }
 		}
 
 		#endregion
@@ -134,19 +103,6 @@ namespace P2CModel.NativeWrappers
 			IntPtr processor;
 			BaseNativeException.Dispatch(GetProcessor_IConnection(self, which, out processor));
 			return processor;
-		}
-
-		/// <summary>
-		/// Releases the native connection; the processors it handed out go with it.
-		/// </summary>
-		public void Dispose()
-		{
-			lock (this)
-			{
-				if (self != IntPtr.Zero)
-					Release_IUnknown(self);
-				self = IntPtr.Zero;
-			}
 		}
 	}
 }
