@@ -590,7 +590,8 @@ EXPORT Error *Create_IStorageContainer(void **out)
 	return NULL;
 }
 
-/* one native observer serves EnumObserver and SessionObserver; the callbacks come after it is made */
+/* an EnumObserver (of an enumeration, a direct export or an export session); its callbacks come
+   with Advise */
 EXPORT Error *Create_IObserver(void **out)
 {
 	Observer *o = calloc(1, sizeof(Observer));
@@ -610,7 +611,7 @@ EXPORT Error *Advise_IObserver(Observer *o, FoundFn found, ProgressFn progress, 
 
 static void notify_finished(Observer *o, int status)
 {
-	if (o && o->h.kind == K_OBSERVER && o->finished)
+	if (o && o->h.kind == K_OBSERVER)
 		o->finished(status);
 }
 
@@ -619,7 +620,7 @@ static int notify_progress(Observer *o, int64_t current, int64_t total)
 {
 	int cont = 1;
 	Buf b = { 0 };
-	if (!o || o->h.kind != K_OBSERVER || !o->progress)
+	if (!o || o->h.kind != K_OBSERVER)
 		return 1;
 	put_i32(&b, 0);
 	put_i64(&b, current);
@@ -897,10 +898,8 @@ EXPORT Error *EnumStorages_IStorage(Storage *s, Observer *o)
 		char *p = join(s->path, names[i]);
 		Storage *child = storage_make(p, s->plugin, NULL);
 		free(p);
-		if (child && o->found)
+		if (child)
 			o->found(child, &cont);
-		else if (child)
-			Release_IUnknown((Obj *)child);
 		if (cont)
 			cont = notify_progress(o, i + 1, n);
 	}

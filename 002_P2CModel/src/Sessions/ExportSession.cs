@@ -1,4 +1,5 @@
 using System;
+using P2CModel.NativeWrappers;
 
 namespace P2CModel.Sessions
 {
@@ -9,13 +10,13 @@ namespace P2CModel.Sessions
 	{
 		private string sessionId;
 		private string description;
-		private SessionObserver sessionObserver;
+		private EnumObserver sessionObserver;
 
 		public ExportSession(string description)
 		{
 			this.sessionId = Guid.NewGuid().ToString();
 			this.description = description;
-			this.sessionObserver = new SessionObserver();
+			this.sessionObserver = new EnumObserver();
 		}
 
 		#region Properties
@@ -30,7 +31,10 @@ namespace P2CModel.Sessions
 			get { return description; }
 		}
 
-		public SessionObserver SessionObserver
+		/// <summary>
+		/// Hears the end of the export: the engine calls only its Finished.
+		/// </summary>
+		public EnumObserver SessionObserver
 		{
 			get { return sessionObserver; }
 		}
