@@ -222,21 +222,10 @@ static void put_wstr(Buf *b, const char *s)
 	free(w);
 }
 
-/* Hands the buffer to the caller's allocator and frees it. */
+/* Hands the buffer (never empty: it starts with a count) to the caller's allocator and frees it. */
 static Error *deliver(Buf *b, AllocFn alloc)
 {
-	void *dst;
-	if (!alloc) {
-		free(b->p);
-		return fail(E_FAILED, "no allocator given");
-	}
-	dst = alloc((int)b->n);
-	if (!dst && b->n) {
-		free(b->p);
-		return fail(E_FAILED, "the allocator returned no memory for %zu bytes", b->n);
-	}
-	if (b->n)
-		memcpy(dst, b->p, b->n);
+	memcpy(alloc((int)b->n), b->p, b->n);
 	free(b->p);
 	return NULL;
 }
@@ -1706,12 +1695,10 @@ EXPORT Error *P2cGetHeapSize(uint32_t *heapSize)
 	return status_figure("RssAnon", 0, heapSize);
 }
 
-/* flags 0x01: committed (as P2cGetHeapSize); 0x02: uncommitted, the data segment not resident */
+/* flags 0x02, the one RefCounterChecker passes: uncommitted, the data segment not resident */
 EXPORT Error *P2cGetHeapSizeEx(uint32_t *heapSize, uint16_t flags)
 {
 	int64_t anon;
-	if (flags == 0x01)
-		return P2cGetHeapSize(heapSize);
 	if (flags != 0x02)
 		return fail(E_NOT_SUPPORTED, "heap size flags 0x%x", flags);
 	anon = proc_value("/proc/self/status", "RssAnon");
