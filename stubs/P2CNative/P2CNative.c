@@ -230,6 +230,54 @@ static Error *deliver(Buf *b, AllocFn alloc)
 	return NULL;
 }
 
+static void free_names(char **names, int n)
+{
+	while (n > 0)
+		free(names[--n]);
+	free(names);
+}
+
+/* Reads an Int32-counted UTF-16LE string from the buffer; NULL when it runs past the end. */
+static char *take_wstr(const unsigned char *buf, int64_t size, int64_t *pos)
+{
+	int32_t n;
+	wchar16 *w;
+	char *r;
+	if (*pos + 4 > size)
+		return NULL;
+	memcpy(&n, buf + *pos, 4);
+	if (n < 0 || *pos + 4 + (int64_t)n * 2 > size)
+		return NULL;
+	w = malloc(((size_t)n + 1) * 2);
+	memcpy(w, buf + *pos + 4, (size_t)n * 2);
+	w[n] = 0;
+	*pos += 4 + (int64_t)n * 2;
+	r = to8(w);
+	free(w);
+	return r;
+}
+
+/* Reads an Int32 count and that many strings; NULL when the buffer runs out first. */
+static char **take_list(const unsigned char *buf, int64_t size, int64_t *pos, int *count)
+{
+	int32_t n = -1;
+	int i;
+	char **list;
+	if (*pos + 4 <= size)
+		memcpy(&n, buf + *pos, 4);
+	*pos += 4;
+	if (n < 0 || n > (size - *pos) / 4)
+		return NULL;
+	list = calloc(n + 1, sizeof(char *));
+	for (i = 0; i < n; i++)
+		if (!(list[i] = take_wstr(buf, size, pos))) {
+			free_names(list, i);
+			return NULL;
+		}
+	*count = n;
+	return list;
+}
+
 static int ends_with_ci(const char *s, const char *suffix)
 {
 	size_t n = strlen(s), m = strlen(suffix);
@@ -621,8 +669,6 @@ static int notify_progress(Observer *o, int64_t current, int64_t total)
 
 /* ------------------------------------------------------------------ skip list */
 
-static char *take_wstr(const unsigned char *buf, int64_t size, int64_t *pos);
-
 static char **skipped;
 static int skippedCount;
 static pthread_mutex_t skipLock = PTHREAD_MUTEX_INITIALIZER;
@@ -641,22 +687,12 @@ static int is_skipped(const char *path)
    kept so far, else the new ones join them. */
 EXPORT Error *SetSkipList_IAgentInfoProcessor(Processor *self, int replace, const unsigned char *buffer, int64_t size)
 {
-	int32_t n = 0, i;
-	int64_t pos = 4;
+	int n, i;
+	int64_t pos = 0;
 	char **paths;
 	CHECK(self, K_AGENT_PROC);
-	if (size >= 4)
-		memcpy(&n, buffer, 4);
-	if (n < 0 || n > size / 4)
+	if (!(paths = take_list(buffer, size, &pos, &n)))
 		return fail(E_FAILED, "skip list: bad buffer");
-	paths = calloc(n + 1, sizeof(char *));
-	for (i = 0; i < n; i++)
-		if (!(paths[i] = take_wstr(buffer, size, &pos))) {
-			while (i > 0)
-				free(paths[--i]);
-			free(paths);
-			return fail(E_FAILED, "skip list: buffer ends early");
-		}
 	pthread_mutex_lock(&skipLock);
 	while (replace && skippedCount > 0)
 		free(skipped[--skippedCount]);
@@ -816,13 +852,6 @@ static int list_children(Storage *s, char ***out)
 	qsort(names, n, sizeof(char *), cmp_names);
 	*out = names;
 	return n;
-}
-
-static void free_names(char **names, int n)
-{
-	while (n > 0)
-		free(names[--n]);
-	free(names);
 }
 
 static Storage *storage_child(Storage *s, const char *name)
@@ -1535,26 +1564,6 @@ EXPORT Error *ExportByPathDirect_ExportProcessor(Processor *self, Context *ctx, 
 	return e;
 }
 
-/* Reads an Int32-counted UTF-16LE string from the buffer; NULL when it runs past the end. */
-static char *take_wstr(const unsigned char *buf, int64_t size, int64_t *pos)
-{
-	int32_t n;
-	wchar16 *w;
-	char *r;
-	if (*pos + 4 > size)
-		return NULL;
-	memcpy(&n, buf + *pos, 4);
-	if (n < 0 || *pos + 4 + (int64_t)n * 2 > size)
-		return NULL;
-	w = malloc(((size_t)n + 1) * 2);
-	memcpy(w, buf + *pos + 4, (size_t)n * 2);
-	w[n] = 0;
-	*pos += 4 + (int64_t)n * 2;
-	r = to8(w);
-	free(w);
-	return r;
-}
-
 /* buffer: Int32 URL count, the URLs, Int32 path count, the paths. A URL names a storage under the
    root by its entry names ("a/b/c" or "a\b\c"); path i (if given) is URL i's sub-path under the
    target. No URLs export the root itself. */
@@ -1563,31 +1572,14 @@ EXPORT Error *ExportByURL_ExportProcessor(Processor *self, Context *ctx, const w
 	Storage *root, int rootStorageType, Container *options, const wchar16 *fullFileName, Observer *sessionObserver)
 {
 	char *target, **urls = NULL, **subs = NULL;
-	int32_t nu = 0, np = 0, i;
-	int64_t pos = 4;
+	int nu = 0, np = 0, i;
+	int64_t pos = 0;
 	Error *e;
 	CHECK(self, K_EXPORT_PROC);
 	CHECK(root, K_STORAGE);
 	e = check_export(pluginId, fullFileName, &target);
-	if (!e && bufferSize >= 4)
-		memcpy(&nu, buffer, 4);
-	if (!e && (nu < 0 || nu > bufferSize / 4))
+	if (!e && (!(urls = take_list(buffer, bufferSize, &pos, &nu)) || !(subs = take_list(buffer, bufferSize, &pos, &np))))
 		e = fail(E_FAILED, "export: bad URL buffer");
-	if (!e) {
-		urls = calloc(nu + 1, sizeof(char *));
-		for (i = 0; i < nu && !e; i++)
-			if (!(urls[i] = take_wstr(buffer, bufferSize, &pos)))
-				e = fail(E_FAILED, "export: URL buffer ends early");
-		if (!e && pos + 4 <= bufferSize)
-			memcpy(&np, buffer + pos, 4);
-		pos += 4;
-		if (np < 0 || np > bufferSize / 4)
-			np = 0;
-		subs = calloc(np + 1, sizeof(char *));
-		for (i = 0; i < np && !e; i++)
-			if (!(subs[i] = take_wstr(buffer, bufferSize, &pos)))
-				e = fail(E_FAILED, "export: path buffer ends early");
-	}
 	for (i = 0; !e && i < (nu ? nu : 1); i++) {
 		Storage *s = root, *next;
 		char *save = NULL, *part, *dest;
@@ -1612,12 +1604,8 @@ EXPORT Error *ExportByURL_ExportProcessor(Processor *self, Context *ctx, const w
 		if (s != root)
 			Release_IUnknown((Obj *)s);
 	}
-	for (i = 0; urls && i < nu; i++)
-		free(urls[i]);
-	for (i = 0; subs && i < np; i++)
-		free(subs[i]);
-	free(urls);
-	free(subs);
+	free_names(urls, nu);
+	free_names(subs, np);
 	free(target);
 	notify_finished(sessionObserver, e ? ST_FAILED : ST_OK);
 	return e;
