@@ -1143,12 +1143,11 @@ EXPORT Error *OpenStream_IStorage(Storage *s, const wchar16 *name, void **out)
 		e = stream_file(s->path, base_name(s->path), out);
 	} else if (desc_lines(s->desc, name_line, &a) && a.value) {
 		if (a.vtype < 0) {
-			char *dir = strdup(s->desc), *p;
-			*strrchr(dir, '/') = 0;
-			p = join(dir, a.value);
+			/* the file is named relative to the descriptor's folder */
+			char *p = malloc(strlen(s->desc) + strlen(a.value) + 1);
+			sprintf(p, "%.*s%s", (int)(base_name(s->desc) - s->desc), s->desc, a.value);
 			e = stream_file(p, base_name(p), out);
 			free(p);
-			free(dir);
 		} else {
 			Stream *st = stream_new(n);
 			st->mem = malloc(strlen(a.value) + 1);
