@@ -1,21 +1,18 @@
 // Stands in for the third-party GlacialTreeList control and holds only what the program calls.
 
-using System;
-
 namespace GlacialComponents.Controls.GlacialTreeList
 {
 	/// <summary>
-	/// A row of the tree list: texts per column, an image, child nodes, and its expanded and
-	/// selected state. Program nodes derive from it.
+	/// A row of the tree list: a text in the tree column, an image, child nodes, and its expanded
+	/// and selected state. Program nodes derive from it.
 	/// </summary>
 	public class GTLTreeNode
 	{
 		#region Members
 
-		private GTLSubItemCollection subItems;
+		private string text;
 		private GTLTreeNodeCollection nodes;
 		private int imageIndex = -1;
-		private object tag;
 		private bool canExpand;
 		internal bool expanded;
 		internal bool selected;
@@ -28,16 +25,10 @@ namespace GlacialComponents.Controls.GlacialTreeList
 
 		#region Init
 
-		public GTLTreeNode()
-		{
-			subItems = new GTLSubItemCollection(this);
-			nodes = new GTLTreeNodeCollection(this);
-		}
-
 		public GTLTreeNode(string text)
-			: this()
 		{
-			subItems[0].Text = text;
+			this.text = text;
+			nodes = new GTLTreeNodeCollection(this);
 		}
 
 		#endregion Init
@@ -45,20 +36,11 @@ namespace GlacialComponents.Controls.GlacialTreeList
 		#region Properties
 
 		/// <summary>
-		/// Gets or sets the text of the tree column (the same as SubItems[0].Text)
+		/// Gets the text of the tree column
 		/// </summary>
 		public string Text
 		{
-			get { return subItems[0].Text; }
-			set { subItems[0].Text = value; }
-		}
-
-		/// <summary>
-		/// Gets the texts of the node, one per column; item 0 is Text
-		/// </summary>
-		public GTLSubItemCollection SubItems
-		{
-			get { return subItems; }
+			get { return text; }
 		}
 
 		/// <summary>
@@ -72,15 +54,6 @@ namespace GlacialComponents.Controls.GlacialTreeList
 				imageIndex = value;
 				OnChanged(false);
 			}
-		}
-
-		/// <summary>
-		/// Gets or sets any object kept with the node
-		/// </summary>
-		public object Tag
-		{
-			get { return tag; }
-			set { tag = value; }
 		}
 
 		/// <summary>
@@ -146,14 +119,6 @@ namespace GlacialComponents.Controls.GlacialTreeList
 		internal bool HasExpandGlyph
 		{
 			get { return canExpand || nodes.Count > 0; }
-		}
-
-		/// <summary>
-		/// Gets if the node's children are shown
-		/// </summary>
-		public bool IsExpanded
-		{
-			get { return expanded; }
 		}
 
 		/// <summary>
@@ -234,11 +199,6 @@ namespace GlacialComponents.Controls.GlacialTreeList
 			{
 				tree.OnContentChanged(layout);
 			}
-		}
-
-		public override string ToString()
-		{
-			return Text;
 		}
 
 		#endregion Methods

@@ -1,6 +1,5 @@
 // Stands in for the third-party GlacialTreeList control and holds only what the program calls.
 
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -53,71 +52,38 @@ namespace GlacialComponents.Controls.GlacialTreeList
 
 		public int Add(GTLTreeNode node)
 		{
-			Attach(node);
+			node.container = this;
 			list.Add(node);
 			Changed();
 			return list.Count - 1;
-		}
-
-		public GTLTreeNode Add(string text)
-		{
-			GTLTreeNode node = new GTLTreeNode(text);
-			Add(node);
-			return node;
 		}
 
 		public void AddRange(GTLTreeNode[] nodes)
 		{
 			foreach (GTLTreeNode node in nodes)
 			{
-				Attach(node);
+				node.container = this;
 				list.Add(node);
 			}
 			Changed();
 		}
 
-		public void Insert(int index, GTLTreeNode node)
-		{
-			Attach(node);
-			list.Insert(Math.Min(index, list.Count), node);
-			Changed();
-		}
-
-		public void Remove(GTLTreeNode node)
-		{
-			int index = list.IndexOf(node);
-			if (index >= 0)
-			{
-				RemoveAt(index);
-			}
-		}
-
-		public void RemoveAt(int index)
-		{
-			GTLTreeNode node = list[index];
-			Detach(node);
-			list.RemoveAt(index);
-			Changed();
-		}
-
+		/// <summary>
+		/// Empties the collection; the nodes and their descendants stop being selected
+		/// </summary>
 		public void Clear()
 		{
+			GlacialTreeList tree = Tree;
 			foreach (GTLTreeNode node in list)
 			{
-				Detach(node);
+				if (tree != null)
+				{
+					tree.OnNodeRemoving(node);
+				}
+				node.container = null;
 			}
 			list.Clear();
 			Changed();
-		}
-
-		public bool Contains(GTLTreeNode node)
-		{
-			return list.Contains(node);
-		}
-
-		public int IndexOf(GTLTreeNode node)
-		{
-			return list.IndexOf(node);
 		}
 
 		public IEnumerator<GTLTreeNode> GetEnumerator()
@@ -140,30 +106,6 @@ namespace GlacialComponents.Controls.GlacialTreeList
 				}
 				return ownerNode.TreeList;
 			}
-		}
-
-		private void Attach(GTLTreeNode node)
-		{
-			if (node == null)
-			{
-				throw new ArgumentNullException("node");
-			}
-			// A node lives in one collection: adding it here takes it out of the one it was in.
-			if (node.container != null)
-			{
-				node.container.Remove(node);
-			}
-			node.container = this;
-		}
-
-		private void Detach(GTLTreeNode node)
-		{
-			GlacialTreeList tree = Tree;
-			if (tree != null)
-			{
-				tree.OnNodeRemoving(node);
-			}
-			node.container = null;
 		}
 
 		private void Changed()

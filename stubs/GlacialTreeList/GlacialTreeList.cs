@@ -9,7 +9,7 @@ namespace GlacialComponents.Controls.GlacialTreeList
 {
 	/// <summary>
 	/// A tree of rows with columns: each node shows its image and text in the first column,
-	/// indented by its depth behind a +/- glyph, and its other texts in the other columns.
+	/// indented by its depth behind a +/- glyph.
 	/// Nodes are selected by click, Ctrl+click and Shift+click; a vertical scroll bar scrolls
 	/// the rows.
 	/// </summary>
@@ -123,7 +123,7 @@ namespace GlacialComponents.Controls.GlacialTreeList
 		}
 
 		/// <summary>
-		/// Gets or sets the images that nodes and column headers name by index
+		/// Gets or sets the images that nodes name by index
 		/// </summary>
 		public ImageList ImageList
 		{
@@ -144,24 +144,19 @@ namespace GlacialComponents.Controls.GlacialTreeList
 			set { multiSelect = value; }
 		}
 
+		/// <summary>
+		/// The program hides the header, so the stand-in paints none and only keeps this
+		/// </summary>
 		public bool HeaderVisible
 		{
 			get { return headerVisible; }
-			set
-			{
-				headerVisible = value;
-				OnContentChanged(true);
-			}
+			set { headerVisible = value; }
 		}
 
 		public int HeaderHeight
 		{
 			get { return headerHeight; }
-			set
-			{
-				headerHeight = Math.Max(0, value);
-				OnContentChanged(true);
-			}
+			set { headerHeight = value; }
 		}
 
 		/// <summary>
@@ -261,11 +256,6 @@ namespace GlacialComponents.Controls.GlacialTreeList
 			}
 		}
 
-		int ShownHeaderHeight
-		{
-			get { return headerVisible ? headerHeight : 0; }
-		}
-
 		int RowHeight
 		{
 			get
@@ -288,11 +278,11 @@ namespace GlacialComponents.Controls.GlacialTreeList
 		}
 
 		/// <summary>
-		/// Gets the number of whole rows that fit below the header
+		/// Gets the number of whole rows that fit
 		/// </summary>
 		int VisibleRowCount
 		{
-			get { return Math.Max(1, (ClientSize.Height - ShownHeaderHeight) / RowHeight); }
+			get { return Math.Max(1, ClientSize.Height / RowHeight); }
 		}
 
 		#endregion Properties
@@ -496,12 +486,11 @@ namespace GlacialComponents.Controls.GlacialTreeList
 		int RowAt(int y)
 		{
 			EnsureRows();
-			int top = ShownHeaderHeight;
-			if (y < top)
+			if (y < 0)
 			{
 				return -1;
 			}
-			int row = topRow + (y - top) / RowHeight;
+			int row = topRow + y / RowHeight;
 			if (row >= rows.Count)
 			{
 				return -1;
@@ -772,7 +761,6 @@ namespace GlacialComponents.Controls.GlacialTreeList
 			g.Clear(BackColor);
 
 			int width = ContentWidth;
-			int header = ShownHeaderHeight;
 			int rowHeight = RowHeight;
 			int[] widths = GetColumnWidths();
 
@@ -783,28 +771,27 @@ namespace GlacialComponents.Controls.GlacialTreeList
 				for (int c = 0; c < widths.Length - 1; c++)
 				{
 					x += widths[c];
-					g.DrawLine(gridPen, x - 1, header, x - 1, ClientSize.Height);
+					g.DrawLine(gridPen, x - 1, 0, x - 1, ClientSize.Height);
 				}
 			}
 
 			for (int i = topRow; i < rows.Count; i++)
 			{
-				int y = header + (i - topRow) * rowHeight;
+				int y = (i - topRow) * rowHeight;
 				if (y >= ClientSize.Height)
 				{
 					break;
 				}
-				PaintRow(g, rows[i], new Rectangle(0, y, width, rowHeight), widths);
-			}
-
-			if (header > 0)
-			{
-				PaintHeader(g, new Rectangle(0, 0, width, header), widths);
+				PaintRow(g, rows[i], new Rectangle(0, y, width, rowHeight), widths[0]);
 			}
 			base.OnPaint(e);
 		}
 
-		void PaintRow(Graphics g, GTLTreeNode node, Rectangle bounds, int[] widths)
+		/// <summary>
+		/// Paints a row's background and its tree column: the +/- glyph and image behind the
+		/// depth's indent, then the text. Nodes have no texts in the other columns.
+		/// </summary>
+		void PaintRow(Graphics g, GTLTreeNode node, Rectangle bounds, int treeColumnWidth)
 		{
 			Color textColor = ForeColor;
 			if (node.selected)
@@ -820,34 +807,23 @@ namespace GlacialComponents.Controls.GlacialTreeList
 				textColor = hotTrackingColor;
 			}
 
-			int left = bounds.X;
-			for (int c = 0; c < widths.Length; c++)
+			Rectangle cell = new Rectangle(bounds.X, bounds.Y, treeColumnWidth, bounds.Height);
+			if (cell.Width > 0)
 			{
-				Rectangle cell = new Rectangle(left, bounds.Y, widths[c], bounds.Height);
-				left += widths[c];
-				if (cell.Width <= 0)
-				{
-					continue;
-				}
 				g.SetClip(cell);
-				Rectangle textBounds = cell;
-				if (c == 0)
+				int x = cell.X + GlyphLeft(node);
+				if (node.HasExpandGlyph)
 				{
-					int x = cell.X + GlyphLeft(node);
-					if (node.HasExpandGlyph)
-					{
-						PaintGlyph(g, node.expanded, new Rectangle(x + (Indent - GlyphSize) / 2, cell.Y + (cell.Height - GlyphSize) / 2, GlyphSize, GlyphSize));
-					}
-					x += Indent;
-					if (imageList != null && node.ImageIndex >= 0 && node.ImageIndex < imageList.Images.Count)
-					{
-						Size imageSize = imageList.ImageSize;
-						imageList.Draw(g, x, cell.Y + (cell.Height - imageSize.Height) / 2, node.ImageIndex);
-						x += imageSize.Width;
-					}
-					textBounds = new Rectangle(x, cell.Y, cell.Right - x, cell.Height);
+					PaintGlyph(g, node.expanded, new Rectangle(x + (Indent - GlyphSize) / 2, cell.Y + (cell.Height - GlyphSize) / 2, GlyphSize, GlyphSize));
 				}
-				PaintText(g, node.SubItems.GetText(c), textBounds, textColor);
+				x += Indent;
+				if (imageList != null && node.ImageIndex >= 0 && node.ImageIndex < imageList.Images.Count)
+				{
+					Size imageSize = imageList.ImageSize;
+					imageList.Draw(g, x, cell.Y + (cell.Height - imageSize.Height) / 2, node.ImageIndex);
+					x += imageSize.Width;
+				}
+				PaintText(g, node.Text, new Rectangle(x, cell.Y, cell.Right - x, cell.Height), textColor);
 				g.ResetClip();
 			}
 
@@ -889,36 +865,6 @@ namespace GlacialComponents.Controls.GlacialTreeList
 			TextRenderer.DrawText(g, text, Font, textBounds, color,
 				TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine |
 				TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
-		}
-
-		void PaintHeader(Graphics g, Rectangle bounds, int[] widths)
-		{
-			using (Brush brush = new SolidBrush(SystemColors.Control))
-			{
-				g.FillRectangle(brush, bounds);
-			}
-			int left = bounds.X;
-			for (int c = 0; c < columns.Count; c++)
-			{
-				Rectangle cell = new Rectangle(left, bounds.Y, widths[c], bounds.Height);
-				left += widths[c];
-				if (cell.Width <= 0)
-				{
-					continue;
-				}
-				g.SetClip(cell);
-				ControlPaint.DrawBorder3D(g, cell, Border3DStyle.RaisedInner);
-				int x = cell.X;
-				GTLColumn column = columns[c];
-				if (imageList != null && column.ImageIndex >= 0 && column.ImageIndex < imageList.Images.Count)
-				{
-					Size imageSize = imageList.ImageSize;
-					imageList.Draw(g, x + TextMargin, cell.Y + (cell.Height - imageSize.Height) / 2, column.ImageIndex);
-					x += imageSize.Width + TextMargin;
-				}
-				PaintText(g, column.Text, new Rectangle(x, cell.Y, cell.Right - x, cell.Height), SystemColors.ControlText);
-				g.ResetClip();
-			}
 		}
 
 		#endregion Painting

@@ -1,6 +1,5 @@
 // Stands in for the third-party GlacialTreeList control and holds only what the program calls.
 
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -26,11 +25,6 @@ namespace GlacialComponents.Controls.GlacialTreeList
 		public GTLTreeNode this[int index]
 		{
 			get { return list[index]; }
-		}
-
-		public bool Contains(GTLTreeNode node)
-		{
-			return list.Contains(node);
 		}
 
 		public IEnumerator<GTLTreeNode> GetEnumerator()
