@@ -41,7 +41,7 @@ namespace P2CModel.NativeWrappers
 		public StorageWrapper MountSource(UserContext ctx, string source, int sourceType, string pluginId)
 		{
 			IntPtr storage;
-			BaseNativeException.Dispatch(MountSource_IStorageProcessor(self, ContextSelf(ctx), source, sourceType,
+			BaseNativeException.Dispatch(MountSource_IStorageProcessor(self, ctx.Self, source, sourceType,
 				pluginId, out storage));
 			return new StorageWrapper(storage);
 		}
@@ -49,7 +49,7 @@ namespace P2CModel.NativeWrappers
 		public bool CanMountSource(UserContext ctx, string path, int sourceType, string pluginId)
 		{
 			int result;
-			BaseNativeException.Dispatch(CanMountSource_IStorageProcessor(self, ContextSelf(ctx), path, sourceType,
+			BaseNativeException.Dispatch(CanMountSource_IStorageProcessor(self, ctx.Self, path, sourceType,
 				pluginId, out result));
 			return result != 0;
 		}
@@ -60,14 +60,9 @@ namespace P2CModel.NativeWrappers
 		public string GetPluginIdSource(UserContext ctx, string path, int sourceType)
 		{
 			UniStringReceiver receiver = new UniStringReceiver();
-			BaseNativeException.Dispatch(GetPluginIdSource_IStorageProcessor(self, ContextSelf(ctx), path,
+			BaseNativeException.Dispatch(GetPluginIdSource_IStorageProcessor(self, ctx.Self, path,
 				sourceType, receiver.ReceiveHandler));
 			return receiver.String;
-		}
-
-		private static IntPtr ContextSelf(UserContext ctx)
-		{
-			return ctx == null ? IntPtr.Zero : ctx.Self;
 		}
 	}
 }
