@@ -222,23 +222,60 @@ static void put_wstr(Buf *b, const char *s)
 	free(w);
 }
 
-/* Hands the buffer to the caller's allocator and frees it. */
+/* Hands the buffer (never empty: it starts with a count) to the caller's allocator and frees it. */
 static Error *deliver(Buf *b, AllocFn alloc)
 {
-	void *dst;
-	if (!alloc) {
-		free(b->p);
-		return fail(E_FAILED, "no allocator given");
-	}
-	dst = alloc((int)b->n);
-	if (!dst && b->n) {
-		free(b->p);
-		return fail(E_FAILED, "the allocator returned no memory for %zu bytes", b->n);
-	}
-	if (b->n)
-		memcpy(dst, b->p, b->n);
+	memcpy(alloc((int)b->n), b->p, b->n);
 	free(b->p);
 	return NULL;
+}
+
+static void free_names(char **names, int n)
+{
+	while (n > 0)
+		free(names[--n]);
+	free(names);
+}
+
+/* Reads an Int32-counted UTF-16LE string from the buffer; NULL when it runs past the end. */
+static char *take_wstr(const unsigned char *buf, int64_t size, int64_t *pos)
+{
+	int32_t n;
+	wchar16 *w;
+	char *r;
+	if (*pos + 4 > size)
+		return NULL;
+	memcpy(&n, buf + *pos, 4);
+	if (n < 0 || *pos + 4 + (int64_t)n * 2 > size)
+		return NULL;
+	w = malloc(((size_t)n + 1) * 2);
+	memcpy(w, buf + *pos + 4, (size_t)n * 2);
+	w[n] = 0;
+	*pos += 4 + (int64_t)n * 2;
+	r = to8(w);
+	free(w);
+	return r;
+}
+
+/* Reads an Int32 count and that many strings; NULL when the buffer runs out first. */
+static char **take_list(const unsigned char *buf, int64_t size, int64_t *pos, int *count)
+{
+	int32_t n = -1;
+	int i;
+	char **list;
+	if (*pos + 4 <= size)
+		memcpy(&n, buf + *pos, 4);
+	*pos += 4;
+	if (n < 0 || n > (size - *pos) / 4)
+		return NULL;
+	list = calloc(n + 1, sizeof(char *));
+	for (i = 0; i < n; i++)
+		if (!(list[i] = take_wstr(buf, size, pos))) {
+			free_names(list, i);
+			return NULL;
+		}
+	*count = n;
+	return list;
 }
 
 static int ends_with_ci(const char *s, const char *suffix)
@@ -529,39 +566,30 @@ static int source_accepted(const char *path, int plugin)
 
 /* ------------------------------------------------------------------ connection and helpers */
 
-typedef struct Connection Connection;
-typedef struct { Obj h; Connection *conn; } Processor;
-
-struct Connection {
-	Obj h;
-	char *address;
-	int port;
-	Processor storage, agent, detectors, exporter;
-};
-
-typedef struct { Obj h; Connection *conn; } Context;
+typedef struct { Obj h; } Processor;
+typedef struct { Obj h; Processor storage, agent, detectors, exporter; } Connection;
+typedef struct { Obj h; } Context;
 typedef struct { Obj h; FoundFn found; ProgressFn progress; FinishedFn finished; } Observer;
 typedef struct { Obj h; } Container;
 
+/* A connection lives as long as the process. */
 EXPORT Error *Connect_IConnection(const wchar16 *address, int port, void **out)
 {
 	unsigned char addr[16];
 	char *a = to8(address);
 	Connection *c;
-	if (!a || (inet_pton(AF_INET, a, addr) != 1 && inet_pton(AF_INET6, a, addr) != 1) || port <= 0 || port > 65535) {
-		Error *e = fail(E_OPEN_FAILED, "cannot connect to '%s' port %d: not an address", a ? a : "", port);
-		free(a);
+	Error *e = NULL;
+	if (!a || (inet_pton(AF_INET, a, addr) != 1 && inet_pton(AF_INET6, a, addr) != 1) || port <= 0 || port > 65535)
+		e = fail(E_OPEN_FAILED, "cannot connect to '%s' port %d: not an address", a ? a : "", port);
+	free(a);
+	if (e)
 		return e;
-	}
 	c = calloc(1, sizeof(Connection));
 	c->h.kind = K_CONNECTION;
-	c->address = a;
-	c->port = port;
 	c->storage.h.kind = K_STORAGE_PROC;
 	c->agent.h.kind = K_AGENT_PROC;
 	c->detectors.h.kind = K_DETECTORS;
 	c->exporter.h.kind = K_EXPORT_PROC;
-	c->storage.conn = c->agent.conn = c->detectors.conn = c->exporter.conn = c;
 	*out = c;
 	return NULL;
 }
@@ -587,7 +615,6 @@ EXPORT Error *Create_IUserContext(Connection *c, void **out)
 	CHECK(c, K_CONNECTION);
 	x = calloc(1, sizeof(Context));
 	x->h.kind = K_CONTEXT;
-	x->conn = c;
 	*out = x;
 	return NULL;
 }
@@ -600,7 +627,8 @@ EXPORT Error *Create_IStorageContainer(void **out)
 	return NULL;
 }
 
-/* one native observer serves EnumObserver and SessionObserver; the callbacks come after it is made */
+/* an EnumObserver (of an enumeration, a direct export or an export session); its callbacks come
+   with Advise */
 EXPORT Error *Create_IObserver(void **out)
 {
 	Observer *o = calloc(1, sizeof(Observer));
@@ -620,7 +648,7 @@ EXPORT Error *Advise_IObserver(Observer *o, FoundFn found, ProgressFn progress, 
 
 static void notify_finished(Observer *o, int status)
 {
-	if (o && o->h.kind == K_OBSERVER && o->finished)
+	if (o && o->h.kind == K_OBSERVER)
 		o->finished(status);
 }
 
@@ -629,7 +657,7 @@ static int notify_progress(Observer *o, int64_t current, int64_t total)
 {
 	int cont = 1;
 	Buf b = { 0 };
-	if (!o || o->h.kind != K_OBSERVER || !o->progress)
+	if (!o || o->h.kind != K_OBSERVER)
 		return 1;
 	put_i32(&b, 0);
 	put_i64(&b, current);
@@ -640,8 +668,6 @@ static int notify_progress(Observer *o, int64_t current, int64_t total)
 }
 
 /* ------------------------------------------------------------------ skip list */
-
-static char *take_wstr(const unsigned char *buf, int64_t size, int64_t *pos);
 
 static char **skipped;
 static int skippedCount;
@@ -661,22 +687,12 @@ static int is_skipped(const char *path)
    kept so far, else the new ones join them. */
 EXPORT Error *SetSkipList_IAgentInfoProcessor(Processor *self, int replace, const unsigned char *buffer, int64_t size)
 {
-	int32_t n = 0, i;
-	int64_t pos = 4;
+	int n, i;
+	int64_t pos = 0;
 	char **paths;
 	CHECK(self, K_AGENT_PROC);
-	if (size >= 4)
-		memcpy(&n, buffer, 4);
-	if (n < 0 || n > size / 4)
+	if (!(paths = take_list(buffer, size, &pos, &n)))
 		return fail(E_FAILED, "skip list: bad buffer");
-	paths = calloc(n + 1, sizeof(char *));
-	for (i = 0; i < n; i++)
-		if (!(paths[i] = take_wstr(buffer, size, &pos))) {
-			while (i > 0)
-				free(paths[--i]);
-			free(paths);
-			return fail(E_FAILED, "skip list: buffer ends early");
-		}
 	pthread_mutex_lock(&skipLock);
 	while (replace && skippedCount > 0)
 		free(skipped[--skippedCount]);
@@ -838,13 +854,6 @@ static int list_children(Storage *s, char ***out)
 	return n;
 }
 
-static void free_names(char **names, int n)
-{
-	while (n > 0)
-		free(names[--n]);
-	free(names);
-}
-
 static Storage *storage_child(Storage *s, const char *name)
 {
 	char **names;
@@ -889,15 +898,10 @@ EXPORT Error *GetString_IStorage(Storage *s, int which, StringFn receiver)
 	return NULL;
 }
 
-EXPORT Error *GetInfo_IStorage(Storage *s, int *variantType, int *hasChildren)
+EXPORT Error *GetInfo_IStorage(Storage *s, int *variantType)
 {
-	char **names;
-	int n;
 	CHECK(s, K_STORAGE);
-	n = list_children(s, &names);
-	free_names(names, n);
 	*variantType = s->isDir ? 0 : 1;
-	*hasChildren = n > 0;
 	return NULL;
 }
 
@@ -912,10 +916,8 @@ EXPORT Error *EnumStorages_IStorage(Storage *s, Observer *o)
 		char *p = join(s->path, names[i]);
 		Storage *child = storage_make(p, s->plugin, NULL);
 		free(p);
-		if (child && o->found)
+		if (child)
 			o->found(child, &cont);
-		else if (child)
-			Release_IUnknown((Obj *)child);
 		if (cont)
 			cont = notify_progress(o, i + 1, n);
 	}
@@ -1141,12 +1143,11 @@ EXPORT Error *OpenStream_IStorage(Storage *s, const wchar16 *name, void **out)
 		e = stream_file(s->path, base_name(s->path), out);
 	} else if (desc_lines(s->desc, name_line, &a) && a.value) {
 		if (a.vtype < 0) {
-			char *dir = strdup(s->desc), *p;
-			*strrchr(dir, '/') = 0;
-			p = join(dir, a.value);
+			/* the file is named relative to the descriptor's folder */
+			char *p = malloc(strlen(s->desc) + strlen(a.value) + 1);
+			sprintf(p, "%.*s%s", (int)(base_name(s->desc) - s->desc), s->desc, a.value);
 			e = stream_file(p, base_name(p), out);
 			free(p);
-			free(dir);
 		} else {
 			Stream *st = stream_new(n);
 			st->mem = malloc(strlen(a.value) + 1);
@@ -1194,13 +1195,6 @@ EXPORT Error *Read_IStream(Stream *st, unsigned char *buffer, int offset, int co
 		return fail_errno("cannot read", st->name);
 	st->pos += n;
 	*read = (int)n;
-	return NULL;
-}
-
-EXPORT Error *GetPosition_IStream(Stream *st, int64_t *position)
-{
-	CHECK(st, K_STREAM);
-	*position = st->pos;
 	return NULL;
 }
 
@@ -1569,26 +1563,6 @@ EXPORT Error *ExportByPathDirect_ExportProcessor(Processor *self, Context *ctx, 
 	return e;
 }
 
-/* Reads an Int32-counted UTF-16LE string from the buffer; NULL when it runs past the end. */
-static char *take_wstr(const unsigned char *buf, int64_t size, int64_t *pos)
-{
-	int32_t n;
-	wchar16 *w;
-	char *r;
-	if (*pos + 4 > size)
-		return NULL;
-	memcpy(&n, buf + *pos, 4);
-	if (n < 0 || *pos + 4 + (int64_t)n * 2 > size)
-		return NULL;
-	w = malloc(((size_t)n + 1) * 2);
-	memcpy(w, buf + *pos + 4, (size_t)n * 2);
-	w[n] = 0;
-	*pos += 4 + (int64_t)n * 2;
-	r = to8(w);
-	free(w);
-	return r;
-}
-
 /* buffer: Int32 URL count, the URLs, Int32 path count, the paths. A URL names a storage under the
    root by its entry names ("a/b/c" or "a\b\c"); path i (if given) is URL i's sub-path under the
    target. No URLs export the root itself. */
@@ -1597,31 +1571,14 @@ EXPORT Error *ExportByURL_ExportProcessor(Processor *self, Context *ctx, const w
 	Storage *root, int rootStorageType, Container *options, const wchar16 *fullFileName, Observer *sessionObserver)
 {
 	char *target, **urls = NULL, **subs = NULL;
-	int32_t nu = 0, np = 0, i;
-	int64_t pos = 4;
+	int nu = 0, np = 0, i;
+	int64_t pos = 0;
 	Error *e;
 	CHECK(self, K_EXPORT_PROC);
 	CHECK(root, K_STORAGE);
 	e = check_export(pluginId, fullFileName, &target);
-	if (!e && bufferSize >= 4)
-		memcpy(&nu, buffer, 4);
-	if (!e && (nu < 0 || nu > bufferSize / 4))
+	if (!e && (!(urls = take_list(buffer, bufferSize, &pos, &nu)) || !(subs = take_list(buffer, bufferSize, &pos, &np))))
 		e = fail(E_FAILED, "export: bad URL buffer");
-	if (!e) {
-		urls = calloc(nu + 1, sizeof(char *));
-		for (i = 0; i < nu && !e; i++)
-			if (!(urls[i] = take_wstr(buffer, bufferSize, &pos)))
-				e = fail(E_FAILED, "export: URL buffer ends early");
-		if (!e && pos + 4 <= bufferSize)
-			memcpy(&np, buffer + pos, 4);
-		pos += 4;
-		if (np < 0 || np > bufferSize / 4)
-			np = 0;
-		subs = calloc(np + 1, sizeof(char *));
-		for (i = 0; i < np && !e; i++)
-			if (!(subs[i] = take_wstr(buffer, bufferSize, &pos)))
-				e = fail(E_FAILED, "export: path buffer ends early");
-	}
 	for (i = 0; !e && i < (nu ? nu : 1); i++) {
 		Storage *s = root, *next;
 		char *save = NULL, *part, *dest;
@@ -1646,12 +1603,8 @@ EXPORT Error *ExportByURL_ExportProcessor(Processor *self, Context *ctx, const w
 		if (s != root)
 			Release_IUnknown((Obj *)s);
 	}
-	for (i = 0; urls && i < nu; i++)
-		free(urls[i]);
-	for (i = 0; subs && i < np; i++)
-		free(subs[i]);
-	free(urls);
-	free(subs);
+	free_names(urls, nu);
+	free_names(subs, np);
 	free(target);
 	notify_finished(sessionObserver, e ? ST_FAILED : ST_OK);
 	return e;
@@ -1681,13 +1634,10 @@ EXPORT void Release_IUnknown(Obj *o)
 		free(st->name);
 		break;
 	}
-	case K_CONNECTION:
-		free(((Connection *)o)->address);
-		break;
 	case K_CONTEXT: case K_OBSERVER: case K_CONTAINER:
 		break;
 	default:
-		return;   /* processors belong to their connection; unknown pointers are left alone */
+		return;   /* connections and their processors stay; unknown pointers are left alone */
 	}
 	o->kind = 0;
 	free(o);
@@ -1732,12 +1682,10 @@ EXPORT Error *P2cGetHeapSize(uint32_t *heapSize)
 	return status_figure("RssAnon", 0, heapSize);
 }
 
-/* flags 0x01: committed (as P2cGetHeapSize); 0x02: uncommitted, the data segment not resident */
+/* flags 0x02, the one RefCounterChecker passes: uncommitted, the data segment not resident */
 EXPORT Error *P2cGetHeapSizeEx(uint32_t *heapSize, uint16_t flags)
 {
 	int64_t anon;
-	if (flags == 0x01)
-		return P2cGetHeapSize(heapSize);
 	if (flags != 0x02)
 		return fail(E_NOT_SUPPORTED, "heap size flags 0x%x", flags);
 	anon = proc_value("/proc/self/status", "RssAnon");
