@@ -307,8 +307,16 @@ namespace Commander
 			Export(storages);
 		}
 
+		/// <summary>
+		/// Exports the results' storages; called from any thread (all results come from a pool thread).
+		/// </summary>
 		private void ExportSearchResults(List<SearchResultData> results)
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new ExportSearchResultsDelegate(ExportSearchResults), results);
+				return;
+			}
 			List<StorageWrapper> storages = new List<StorageWrapper>();
 			List<IDisposable> objectsToDispose = new List<IDisposable>();
 			try
