@@ -53,8 +53,7 @@ namespace Commander
 			ToolStripMenuItem file = new ToolStripMenuItem("&File");
 			file.DropDownItems.Add("Add &evidence...", null, new EventHandler(AddEvidence));
 			file.DropDownItems.Add("Add &chat evidence...", null, new EventHandler(AddChatEvidence));
-			file.DropDownItems.Add("&Save case", null, new EventHandler(SaveCase));
-			file.DropDownItems.Add("Save case &as...", null, delegate { ExplorerManager.OnSaveCaseAs(new ObjectRef<bool>(false)); });
+			file.DropDownItems.Add("&Save case", null, delegate { SaveCaseAs(new ObjectRef<bool>(false)); });
 			menuItemExport = new ToolStripMenuItem("&Export selected...", null, delegate { ExportSelected(); });
 			menuItemExport.Enabled = false;
 			file.DropDownItems.Add(menuItemExport);
@@ -241,18 +240,22 @@ namespace Commander
 			}
 		}
 
+		/// <summary>
+		/// Saves the case in its folder, which it has from the start, so nothing is asked; result
+		/// tells whether it was saved (indexing starts only then).
+		/// </summary>
 		private void SaveCaseAs(ObjectRef<bool> result)
 		{
-			using (FolderBrowserDialog dialog = new FolderBrowserDialog())
+			try
 			{
-				if (dialog.ShowDialog(this) != DialogResult.OK)
-				{
-					return;
-				}
-				Case activeCase = Model.MainModel.ActiveCase;
-				activeCase.Save();
-				File.Copy(Path.Combine(activeCase.Folder, "case.xml"), Path.Combine(dialog.SelectedPath, "case.xml"), true);
+				Model.MainModel.ActiveCase.Save();
+				status.Text = "Case saved";
 				result.Value = true;
+			}
+			catch (Exception ex)
+			{
+				result.Value = false;
+				ExplorerManager.OnProcessException(ex);
 			}
 		}
 
@@ -922,19 +925,6 @@ namespace Commander
 			using (ChatNewEvidenceForm form = new ChatNewEvidenceForm())
 			{
 				form.ShowDialog(this);
-			}
-		}
-
-		private void SaveCase(object sender, EventArgs e)
-		{
-			try
-			{
-				Model.MainModel.ActiveCase.Save();
-				status.Text = "Case saved";
-			}
-			catch (Exception ex)
-			{
-				ExplorerManager.OnProcessException(ex);
 			}
 		}
 
