@@ -267,9 +267,11 @@ namespace Commander
 
 		/// <summary>
 		/// The grid lists the node's indexed files by type; their menu is the report result menu.
+		/// The grid no longer shows a node's children, so no node's sorting or changes apply.
 		/// </summary>
 		private void ShowSortedFiles(INode node)
 		{
+			shownNode = null;
 			grid.BeginUpdate();
 			grid.Items.Clear();
 			grid.Groups.Clear();
@@ -282,8 +284,9 @@ namespace Commander
 				{
 					IndexResultNode resultNode = new IndexResultNode(null, indexResult, Model.MainModel.ActiveCase.Provider);
 					ListViewItem item = CreateGridItem(resultNode);
-					item.SubItems[1].Text = indexResult.MD5;
-					item.SubItems[2].Text = resultNode.URLfromDB;
+					List<object> values = (List<object>)item.Tag;
+					values[1] = item.SubItems[1].Text = indexResult.MD5;
+					values[2] = item.SubItems[2].Text = resultNode.URLfromDB;
 					item.Group = group;
 					grid.Items.Add(item);
 				}
