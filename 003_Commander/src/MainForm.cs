@@ -148,6 +148,7 @@ namespace Commander
 			{
 				ExplorerManager.ProcessException += new ProcessExceptionDelegate(ProcessException);
 				Model.MainModel.ProcessException += new P2CModel.Model.ProcessExceptionDelegate(ProcessException);
+				Model.MainModel.NativeImageAdded += new NativeImageAddedDelegate(NativeImageAdded);
 				ExplorerManager.CanOpenSearch += new CanOpenSearchDelegate(CanOpenSearch);
 				ExplorerManager.OpenSearch += new NodesDelegate(OpenSearch);
 				ExplorerManager.SaveCaseAs += new SaveCaseAsDelegate(SaveCaseAs);
@@ -170,6 +171,7 @@ namespace Commander
 			{
 				ExplorerManager.ProcessException -= new ProcessExceptionDelegate(ProcessException);
 				Model.MainModel.ProcessException -= new P2CModel.Model.ProcessExceptionDelegate(ProcessException);
+				Model.MainModel.NativeImageAdded -= new NativeImageAddedDelegate(NativeImageAdded);
 				ExplorerManager.CanOpenSearch -= new CanOpenSearchDelegate(CanOpenSearch);
 				ExplorerManager.OpenSearch -= new NodesDelegate(OpenSearch);
 				ExplorerManager.SaveCaseAs -= new SaveCaseAsDelegate(SaveCaseAs);
@@ -201,6 +203,18 @@ namespace Commander
 				return;
 			}
 			MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+		}
+
+		/// <summary>
+		/// An image of the evidence (a web page's icon) becomes the icon of its name; called from
+		/// the thread that reads the node.
+		/// </summary>
+		private void NativeImageAdded(string virtualName, Image image)
+		{
+			lock (ImageKeeper.SmallIconsList)
+			{
+				ImageKeeper.SmallIconsList.Images.Add(virtualName, image);
+			}
 		}
 
 		/// <summary>

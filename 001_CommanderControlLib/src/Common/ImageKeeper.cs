@@ -5,8 +5,9 @@ using System.Windows.Forms;
 namespace Common
 {
 	/// <summary>
-	/// The program's images by name. The art is missing: every image asked for is a blank
-	/// placeholder, made on first use and kept in SmallIconsList under its name.
+	/// The program's images by name. The art is missing: an image asked for that SmallIconsList
+	/// does not hold (the window adds the evidence's own) is a blank placeholder, made on first
+	/// use and kept there under its name.
 	/// </summary>
 	public static class ImageKeeper
 	{
