@@ -7,6 +7,7 @@ using System.IO;
 using System.Windows.Forms;
 using Common;
 using CommanderControlLib.Controls.Search;
+using CommanderControlLib.Controls.Search.Nodes;
 using CommanderControlLib.Forms;
 using CommanderControlLib.GridControls;
 using CommanderControlLib.NodeControls.ContextMenus;
@@ -403,8 +404,22 @@ namespace Commander
 			menuItemExport.Enabled = enable;
 		}
 
+		/// <summary>
+		/// Exports the selected search results when the search pane has the focus (it enables the
+		/// item for them), else the selected rows, or the tree's node.
+		/// </summary>
 		private void ExportSelected()
 		{
+			if (searchResults.ContainsFocus)
+			{
+				List<SearchResultData> results = new List<SearchResultData>();
+				foreach (SearchResultTreeNode result in searchResults.SelectedResultNodes)
+				{
+					results.Add(result.Data);
+				}
+				ExportSearchResults(results);
+				return;
+			}
 			INodeCollection nodes = SelectedNodes;
 			if (nodes.Count > 0)
 			{
