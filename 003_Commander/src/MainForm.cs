@@ -491,31 +491,39 @@ namespace Commander
 			URLNavigator navigator = new URLNavigator();
 			navigator.NavigationComplete += delegate(URLNavigator sender, INode node)
 			{
-				BeginInvoke(new MethodInvoker(delegate { NodeNavigationFinished(this, node, sender.Parameters); }));
+				BeginInvoke(new MethodInvoker(delegate
+				{
+					SelectNode(node);
+					string stream;
+					if (sender.Parameters.TryGetValue("stream", out stream))
+					{
+						SelectProperty(stream);
+					}
+				}));
 			};
 			navigator.OpenURL(url);
 		}
 
 		private void SelectChatMessage(IChatMessageNode node, Dictionary<string, string> param)
 		{
-			SelectNode((INode)node, param);
+			SelectNode((INode)node);
 		}
 
 		private void NodeNavigationFinished(object sender, INode node, Dictionary<string, string> param)
 		{
-			SelectNode(node, param);
+			SelectNode(node);
+		}
+
+		private void SelectMailMessage(NEMX_MessageNode node, Dictionary<string, string> param)
+		{
+			SelectNode(node);
 		}
 
 		/// <summary>
-		/// Selects the node in the tree where it is there, else shows it alone; for a stream,
-		/// selects its property.
+		/// Selects the node in the tree where it is there, else shows it alone. The search pane
+		/// selects the property of the URL's stream itself, after it.
 		/// </summary>
-		private void SelectMailMessage(NEMX_MessageNode node, Dictionary<string, string> param)
-		{
-			SelectNode(node, param);
-		}
-
-		private void SelectNode(INode node, Dictionary<string, string> param)
+		private void SelectNode(INode node)
 		{
 			if (node == null)
 			{
@@ -529,11 +537,6 @@ namespace Commander
 			else
 			{
 				ShowNode(node);
-			}
-			string stream;
-			if (param != null && param.TryGetValue("stream", out stream))
-			{
-				SelectProperty(stream);
 			}
 		}
 
@@ -872,7 +875,7 @@ namespace Commander
 		{
 			if (grid.SelectedItems.Count == 1)
 			{
-				SelectNode(((BaseGridItem)grid.SelectedItems[0]).Node, null);
+				SelectNode(((BaseGridItem)grid.SelectedItems[0]).Node);
 			}
 		}
 
