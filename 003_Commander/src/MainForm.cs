@@ -148,7 +148,7 @@ namespace Commander
 			if (add)
 			{
 				ExplorerManager.ProcessException += new ProcessExceptionDelegate(ProcessException);
-				Model.MainModel.ProcessException += new P2CModel.Model.ProcessExceptionDelegate(ProcessException);
+				Model.MainModel.ProcessException += new ProcessExceptionDelegate(ProcessException);
 				Model.MainModel.NativeImageAdded += new NativeImageAddedDelegate(NativeImageAdded);
 				ExplorerManager.CanOpenSearch += new CanOpenSearchDelegate(CanOpenSearch);
 				ExplorerManager.OpenSearch += new NodesDelegate(OpenSearch);
@@ -171,7 +171,7 @@ namespace Commander
 			else
 			{
 				ExplorerManager.ProcessException -= new ProcessExceptionDelegate(ProcessException);
-				Model.MainModel.ProcessException -= new P2CModel.Model.ProcessExceptionDelegate(ProcessException);
+				Model.MainModel.ProcessException -= new ProcessExceptionDelegate(ProcessException);
 				Model.MainModel.NativeImageAdded -= new NativeImageAddedDelegate(NativeImageAdded);
 				ExplorerManager.CanOpenSearch -= new CanOpenSearchDelegate(CanOpenSearch);
 				ExplorerManager.OpenSearch -= new NodesDelegate(OpenSearch);
@@ -793,7 +793,6 @@ namespace Commander
 		private ListViewItem CreateGridItem(INode node)
 		{
 			BaseGridItem item = new BaseGridItem(node);
-			item.Text = node.Name;
 			item.ImageIndex = ImageKeeper.GetIconIndex(node.IconName);
 			List<object> values = new List<object>();
 			values.Add(node.Name);

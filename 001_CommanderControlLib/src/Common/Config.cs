@@ -16,6 +16,10 @@ namespace Common
 			Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Security"), "Config.txt");
 		private static Dictionary<string, string> values = new Dictionary<string, string>();
 
+		/// <summary>
+		/// The search results follow the colour and font size options; nothing changes them while
+		/// the program runs, so these are not raised.
+		/// </summary>
 		public static event ColorOptionsChangedDelegate ColorOptionsChanged;
 		public static event FontSizeOptionsChangedDelegate FontSizeOptionsChanged;
 
@@ -86,29 +90,11 @@ namespace Common
 		public static Color BackColor
 		{
 			get { return Color.FromArgb(int.Parse(Get("BackColor", SystemColors.Window.ToArgb().ToString()))); }
-			set
-			{
-				Set("BackColor", value.ToArgb().ToString());
-				ColorOptionsChangedDelegate handler = ColorOptionsChanged;
-				if (handler != null)
-				{
-					handler();
-				}
-			}
 		}
 
 		public static float FontSize
 		{
 			get { return float.Parse(Get("FontSize", "8.25"), System.Globalization.CultureInfo.InvariantCulture); }
-			set
-			{
-				Set("FontSize", value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-				FontSizeOptionsChangedDelegate handler = FontSizeOptionsChanged;
-				if (handler != null)
-				{
-					handler();
-				}
-			}
 		}
 
 		#endregion

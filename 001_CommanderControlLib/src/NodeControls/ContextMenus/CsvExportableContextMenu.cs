@@ -5,7 +5,6 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using CommanderControlLib.GridControls;
-using Common;
 using P2CModel.Model;
 using P2CModel.NodesLogic;
 
