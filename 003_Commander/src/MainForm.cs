@@ -311,11 +311,7 @@ namespace Commander
 
 		private void ExportData(INode node, INodeCollection nodes)
 		{
-			INodeCollection exported = nodes != null && nodes.Count > 0 ? nodes : new INodeCollection();
-			if (exported.Count == 0)
-			{
-				exported.Add(node);
-			}
+			INodeCollection exported = nodes != null && nodes.Count > 0 ? nodes : new INodeCollection(node);
 			List<StorageWrapper> storages = new List<StorageWrapper>();
 			foreach (INode n in exported)
 			{

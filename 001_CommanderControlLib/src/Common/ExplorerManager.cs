@@ -95,9 +95,7 @@ namespace Common
 
 		public static void OnOpenSearch(INode node)
 		{
-			INodeCollection nodes = new INodeCollection();
-			nodes.Add(node);
-			OnOpenSearch(nodes);
+			OnOpenSearch(new INodeCollection(node));
 		}
 
 		/// <summary>
