@@ -351,6 +351,10 @@ namespace Commander
 				}
 				Export(storages);
 			}
+			catch (Exception ex)
+			{
+				ExplorerManager.OnProcessException(ex);
+			}
 			finally
 			{
 				URLNavigator.ClearObjectsToDispose(objectsToDispose);
