@@ -420,10 +420,13 @@ namespace Commander
 				ExportSearchResults(results);
 				return;
 			}
-			INodeCollection nodes = SelectedNodes;
-			if (nodes.Count > 0)
+			if (grid.SelectedItems.Count > 0)
 			{
-				ExportData(nodes[0], nodes);
+				ExportData(null, ((BaseGridItem)grid.SelectedItems[0]).SelectedNodes);
+			}
+			else if (tree.SelectedNode != null)
+			{
+				ExportData((INode)tree.SelectedNode.Tag, null);
 			}
 		}
 
@@ -875,23 +878,6 @@ namespace Commander
 			if (grid.SelectedItems.Count == 1)
 			{
 				SelectNode(((BaseGridItem)grid.SelectedItems[0]).Node);
-			}
-		}
-
-		private INodeCollection SelectedNodes
-		{
-			get
-			{
-				INodeCollection nodes = new INodeCollection();
-				foreach (BaseGridItem item in grid.SelectedItems)
-				{
-					nodes.Add(item.Node);
-				}
-				if (nodes.Count == 0 && tree.SelectedNode != null)
-				{
-					nodes.Add((INode)tree.SelectedNode.Tag);
-				}
-				return nodes;
 			}
 		}
 
