@@ -143,7 +143,7 @@ namespace Common
 		}
 
 		/// <summary>
-		/// Exports node, or the nodes when node is null.
+		/// Exports the nodes (a selection), or node alone when there are none.
 		/// </summary>
 		public static void OnExportData(INode node, INodeCollection nodes)
 		{
