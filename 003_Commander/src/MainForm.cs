@@ -7,6 +7,7 @@ using System.IO;
 using System.Windows.Forms;
 using Common;
 using CommanderControlLib.Controls.Search;
+using CommanderControlLib.Controls.Search.Nodes;
 using CommanderControlLib.Forms;
 using CommanderControlLib.GridControls;
 using CommanderControlLib.NodeControls.ContextMenus;
@@ -53,8 +54,7 @@ namespace Commander
 			ToolStripMenuItem file = new ToolStripMenuItem("&File");
 			file.DropDownItems.Add("Add &evidence...", null, new EventHandler(AddEvidence));
 			file.DropDownItems.Add("Add &chat evidence...", null, new EventHandler(AddChatEvidence));
-			file.DropDownItems.Add("&Save case", null, new EventHandler(SaveCase));
-			file.DropDownItems.Add("Save case &as...", null, delegate { ExplorerManager.OnSaveCaseAs(new ObjectRef<bool>(false)); });
+			file.DropDownItems.Add("&Save case", null, delegate { SaveCaseAs(new ObjectRef<bool>(false)); });
 			menuItemExport = new ToolStripMenuItem("&Export selected...", null, delegate { ExportSelected(); });
 			menuItemExport.Enabled = false;
 			file.DropDownItems.Add(menuItemExport);
@@ -148,7 +148,8 @@ namespace Commander
 			if (add)
 			{
 				ExplorerManager.ProcessException += new ProcessExceptionDelegate(ProcessException);
-				Model.MainModel.ProcessException += new P2CModel.Model.ProcessExceptionDelegate(ProcessException);
+				Model.MainModel.ProcessException += new ProcessExceptionDelegate(ProcessException);
+				Model.MainModel.NativeImageAdded += new NativeImageAddedDelegate(NativeImageAdded);
 				ExplorerManager.CanOpenSearch += new CanOpenSearchDelegate(CanOpenSearch);
 				ExplorerManager.OpenSearch += new NodesDelegate(OpenSearch);
 				ExplorerManager.SaveCaseAs += new SaveCaseAsDelegate(SaveCaseAs);
@@ -170,7 +171,8 @@ namespace Commander
 			else
 			{
 				ExplorerManager.ProcessException -= new ProcessExceptionDelegate(ProcessException);
-				Model.MainModel.ProcessException -= new P2CModel.Model.ProcessExceptionDelegate(ProcessException);
+				Model.MainModel.ProcessException -= new ProcessExceptionDelegate(ProcessException);
+				Model.MainModel.NativeImageAdded -= new NativeImageAddedDelegate(NativeImageAdded);
 				ExplorerManager.CanOpenSearch -= new CanOpenSearchDelegate(CanOpenSearch);
 				ExplorerManager.OpenSearch -= new NodesDelegate(OpenSearch);
 				ExplorerManager.SaveCaseAs -= new SaveCaseAsDelegate(SaveCaseAs);
@@ -202,6 +204,18 @@ namespace Commander
 				return;
 			}
 			MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+		}
+
+		/// <summary>
+		/// An image of the evidence (a web page's icon) becomes the icon of its name; called from
+		/// the thread that reads the node.
+		/// </summary>
+		private void NativeImageAdded(string virtualName, Image image)
+		{
+			lock (ImageKeeper.SmallIconsList)
+			{
+				ImageKeeper.SmallIconsList.Images.Add(virtualName, image);
+			}
 		}
 
 		/// <summary>
@@ -241,18 +255,22 @@ namespace Commander
 			}
 		}
 
+		/// <summary>
+		/// Saves the case in its folder, which it has from the start, so nothing is asked; result
+		/// tells whether it was saved (indexing starts only then).
+		/// </summary>
 		private void SaveCaseAs(ObjectRef<bool> result)
 		{
-			using (FolderBrowserDialog dialog = new FolderBrowserDialog())
+			try
 			{
-				if (dialog.ShowDialog(this) != DialogResult.OK)
-				{
-					return;
-				}
-				Case activeCase = Model.MainModel.ActiveCase;
-				activeCase.Save();
-				File.Copy(Path.Combine(activeCase.Folder, "case.xml"), Path.Combine(dialog.SelectedPath, "case.xml"), true);
+				Model.MainModel.ActiveCase.Save();
+				status.Text = "Case saved";
 				result.Value = true;
+			}
+			catch (Exception ex)
+			{
+				result.Value = false;
+				ExplorerManager.OnProcessException(ex);
 			}
 		}
 
@@ -264,9 +282,11 @@ namespace Commander
 
 		/// <summary>
 		/// The grid lists the node's indexed files by type; their menu is the report result menu.
+		/// The grid no longer shows a node's children, so no node's sorting or changes apply.
 		/// </summary>
 		private void ShowSortedFiles(INode node)
 		{
+			shownNode = null;
 			grid.BeginUpdate();
 			grid.Items.Clear();
 			grid.Groups.Clear();
@@ -279,8 +299,9 @@ namespace Commander
 				{
 					IndexResultNode resultNode = new IndexResultNode(null, indexResult, Model.MainModel.ActiveCase.Provider);
 					ListViewItem item = CreateGridItem(resultNode);
-					item.SubItems[1].Text = indexResult.MD5;
-					item.SubItems[2].Text = resultNode.URLfromDB;
+					List<object> values = (List<object>)item.Tag;
+					values[1] = item.SubItems[1].Text = indexResult.MD5;
+					values[2] = item.SubItems[2].Text = resultNode.URLfromDB;
 					item.Group = group;
 					grid.Items.Add(item);
 				}
@@ -290,11 +311,7 @@ namespace Commander
 
 		private void ExportData(INode node, INodeCollection nodes)
 		{
-			INodeCollection exported = nodes != null && nodes.Count > 0 ? nodes : new INodeCollection();
-			if (exported.Count == 0)
-			{
-				exported.Add(node);
-			}
+			INodeCollection exported = nodes != null && nodes.Count > 0 ? nodes : new INodeCollection(node);
 			List<StorageWrapper> storages = new List<StorageWrapper>();
 			foreach (INode n in exported)
 			{
@@ -307,8 +324,16 @@ namespace Commander
 			Export(storages);
 		}
 
+		/// <summary>
+		/// Exports the results' storages; called from any thread (all results come from a pool thread).
+		/// </summary>
 		private void ExportSearchResults(List<SearchResultData> results)
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new ExportSearchResultsDelegate(ExportSearchResults), results);
+				return;
+			}
 			List<StorageWrapper> storages = new List<StorageWrapper>();
 			List<IDisposable> objectsToDispose = new List<IDisposable>();
 			try
@@ -325,6 +350,10 @@ namespace Commander
 					}
 				}
 				Export(storages);
+			}
+			catch (Exception ex)
+			{
+				ExplorerManager.OnProcessException(ex);
 			}
 			finally
 			{
@@ -375,12 +404,29 @@ namespace Commander
 			menuItemExport.Enabled = enable;
 		}
 
+		/// <summary>
+		/// Exports the selected search results when the search pane has the focus (it enables the
+		/// item for them), else the selected rows, or the tree's node.
+		/// </summary>
 		private void ExportSelected()
 		{
-			INodeCollection nodes = SelectedNodes;
-			if (nodes.Count > 0)
+			if (searchResults.ContainsFocus)
 			{
-				ExportData(nodes[0], nodes);
+				List<SearchResultData> results = new List<SearchResultData>();
+				foreach (SearchResultTreeNode result in searchResults.SelectedResultNodes)
+				{
+					results.Add(result.Data);
+				}
+				ExportSearchResults(results);
+				return;
+			}
+			if (grid.SelectedItems.Count > 0)
+			{
+				ExportData(null, ((BaseGridItem)grid.SelectedItems[0]).SelectedNodes);
+			}
+			else if (tree.SelectedNode != null)
+			{
+				ExportData((INode)tree.SelectedNode.Tag, null);
 			}
 		}
 
@@ -448,31 +494,39 @@ namespace Commander
 			URLNavigator navigator = new URLNavigator();
 			navigator.NavigationComplete += delegate(URLNavigator sender, INode node)
 			{
-				BeginInvoke(new MethodInvoker(delegate { NodeNavigationFinished(this, node, sender.Parameters); }));
+				BeginInvoke(new MethodInvoker(delegate
+				{
+					SelectNode(node);
+					string stream;
+					if (sender.Parameters.TryGetValue("stream", out stream))
+					{
+						SelectProperty(stream);
+					}
+				}));
 			};
 			navigator.OpenURL(url);
 		}
 
 		private void SelectChatMessage(IChatMessageNode node, Dictionary<string, string> param)
 		{
-			SelectNode((INode)node, param);
+			SelectNode((INode)node);
 		}
 
 		private void NodeNavigationFinished(object sender, INode node, Dictionary<string, string> param)
 		{
-			SelectNode(node, param);
+			SelectNode(node);
+		}
+
+		private void SelectMailMessage(NEMX_MessageNode node, Dictionary<string, string> param)
+		{
+			SelectNode(node);
 		}
 
 		/// <summary>
-		/// Selects the node in the tree where it is there, else shows it alone; for a stream,
-		/// selects its property.
+		/// Selects the node in the tree where it is there, else shows it alone. The search pane
+		/// selects the property of the URL's stream itself, after it.
 		/// </summary>
-		private void SelectMailMessage(NEMX_MessageNode node, Dictionary<string, string> param)
-		{
-			SelectNode(node, param);
-		}
-
-		private void SelectNode(INode node, Dictionary<string, string> param)
+		private void SelectNode(INode node)
 		{
 			if (node == null)
 			{
@@ -486,11 +540,6 @@ namespace Commander
 			else
 			{
 				ShowNode(node);
-			}
-			string stream;
-			if (param != null && param.TryGetValue("stream", out stream))
-			{
-				SelectProperty(stream);
 			}
 		}
 
@@ -747,7 +796,6 @@ namespace Commander
 		private ListViewItem CreateGridItem(INode node)
 		{
 			BaseGridItem item = new BaseGridItem(node);
-			item.Text = node.Name;
 			item.ImageIndex = ImageKeeper.GetIconIndex(node.IconName);
 			List<object> values = new List<object>();
 			values.Add(node.Name);
@@ -829,24 +877,7 @@ namespace Commander
 		{
 			if (grid.SelectedItems.Count == 1)
 			{
-				SelectNode(((BaseGridItem)grid.SelectedItems[0]).Node, null);
-			}
-		}
-
-		private INodeCollection SelectedNodes
-		{
-			get
-			{
-				INodeCollection nodes = new INodeCollection();
-				foreach (BaseGridItem item in grid.SelectedItems)
-				{
-					nodes.Add(item.Node);
-				}
-				if (nodes.Count == 0 && tree.SelectedNode != null)
-				{
-					nodes.Add((INode)tree.SelectedNode.Tag);
-				}
-				return nodes;
+				SelectNode(((BaseGridItem)grid.SelectedItems[0]).Node);
 			}
 		}
 
@@ -914,19 +945,6 @@ namespace Commander
 			using (ChatNewEvidenceForm form = new ChatNewEvidenceForm())
 			{
 				form.ShowDialog(this);
-			}
-		}
-
-		private void SaveCase(object sender, EventArgs e)
-		{
-			try
-			{
-				Model.MainModel.ActiveCase.Save();
-				status.Text = "Case saved";
-			}
-			catch (Exception ex)
-			{
-				ExplorerManager.OnProcessException(ex);
 			}
 		}
 

@@ -95,9 +95,7 @@ namespace Common
 
 		public static void OnOpenSearch(INode node)
 		{
-			INodeCollection nodes = new INodeCollection();
-			nodes.Add(node);
-			OnOpenSearch(nodes);
+			OnOpenSearch(new INodeCollection(node));
 		}
 
 		/// <summary>
@@ -145,7 +143,7 @@ namespace Common
 		}
 
 		/// <summary>
-		/// Exports node, or the nodes when node is null.
+		/// Exports the nodes (a selection), or node alone when there are none.
 		/// </summary>
 		public static void OnExportData(INode node, INodeCollection nodes)
 		{
