@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using P2CModel.Utils;
@@ -38,12 +39,16 @@ namespace Tests
 				evidence.Nodes[0].Expand();
 				tree.SelectedNode = evidence.Nodes[0];
 				ListView grid = ChatEvidenceTests.F<ListView>(form, "grid");
-				shown = new string[] { tree.Nodes[0].Text, evidence.Text, evidence.Nodes[0].Nodes.Count.ToString(), grid.Items.Count.ToString() };
+				// A column sort of one node's grid leaves the next node's grid in its own order.
+				typeof(ListView).GetMethod("OnColumnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new ColumnClickEventArgs(0) });
+				tree.SelectedNode = evidence;
+				shown = new string[] { tree.Nodes[0].Text, evidence.Text, evidence.Nodes[0].Nodes.Count.ToString(), grid.Items.Count.ToString(),
+					(grid.ListViewItemSorter == null).ToString() };
 				form.Close();
 			};
 			Application.Idle += idle;
 			Commander.Program.Main(new string[] { caseFolder });
-			Assert.Equal(new string[] { "case", "evidence", "4", "4" }, shown);
+			Assert.Equal(new string[] { "case", "evidence", "4", "1", "True" }, shown);
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using P2CModel.CounterLogic;
 using P2CModel.NativeWrappers;
@@ -79,7 +80,7 @@ namespace Tests
 			Put(Path.Combine(chat, "hello1"), false, "type=chat/hello/message", "message time:date=2020-05-01 10:00:00",
 				"message text:string=hi there", "sender nick:string=bob", "receiver_nick:string=ann");
 			Put(Path.Combine(chat, "icq"), false, "type=chat/icq/profile", "ContactGender:int=1", "ContactMessagesCounter:int=12");
-			Put(Path.Combine(chat, "miranda"), false, "type=chat/miranda/profile", "owner_icq_gender:int=2", "owner_icq_nick:string=al", "ContactAge:int=30");
+			Put(Path.Combine(chat, "miranda"), false, "type=chat/miranda/profile", "owner_icq_gender:int=2", "owner_icq_nick:string=al", "ContactAge:int=30", "owner_msn_nick:string=alan");
 			Put(Path.Combine(chat, "transfer"), false, "type=chat/skype/transfer", "file_name:string=f.zip");
 			Put(Path.Combine(chat, "trillian"), true, "type=chat/trillian/database");
 			Put(Path.Combine(chat, "trillian", "m1"), false, "type=chat/trillian/message", "message text:string=yo");
@@ -204,6 +205,7 @@ namespace Tests
 			Assert.Equal("Male", Property(miranda, "Gender"));
 			Assert.Equal("ICQ", Category(miranda, "Nick name"));
 			Assert.Null(Category(miranda, "Age"));
+			Assert.Equal("alan", TypeDescriptor.GetProperties(miranda.PropertyBag)["owner_msn_nick"].GetValue(null));
 			Assert.Contains("E-mail", ((IGridNode)miranda).PropertiesColumnsNames);
 			Assert.DoesNotContain("E-mail", ((IGridNode)icq).PropertiesColumnsNames);
 

@@ -70,6 +70,7 @@ namespace Commander
 
 			grid.View = View.Details;
 			grid.FullRowSelect = true;
+			grid.HideSelection = false;
 			grid.Dock = DockStyle.Fill;
 			grid.SmallImageList = ImageKeeper.SmallIconsList;
 			grid.SelectedIndexChanged += new EventHandler(grid_SelectedIndexChanged);
@@ -194,7 +195,9 @@ namespace Commander
 		}
 
 		/// <summary>
-		/// Shows the error; called from any thread.
+		/// Shows the error; called from any thread. The error of a waiting form's work is shown
+		/// once the form is closed: a form closed beneath the error box never returns from its
+		/// ShowDialog under Mono.
 		/// </summary>
 		private void ProcessException(Exception ex)
 		{
@@ -202,6 +205,14 @@ namespace Commander
 			{
 				BeginInvoke(new ProcessExceptionDelegate(ProcessException), ex);
 				return;
+			}
+			foreach (Form form in Application.OpenForms)
+			{
+				if (form is WaitingForm)
+				{
+					form.FormClosed += delegate { BeginInvoke(new ProcessExceptionDelegate(ProcessException), ex); };
+					return;
+				}
 			}
 			MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
@@ -313,15 +324,48 @@ namespace Commander
 		{
 			INodeCollection exported = nodes != null && nodes.Count > 0 ? nodes : new INodeCollection(node);
 			List<StorageWrapper> storages = new List<StorageWrapper>();
-			foreach (INode n in exported)
+			List<IDisposable> objectsToDispose = new List<IDisposable>();
+			try
 			{
-				StorageNode storageNode = n as StorageNode;
-				if (storageNode != null)
+				foreach (INode n in exported)
 				{
-					storages.Add(storageNode.Storage);
+					StorageNode storageNode = n as StorageNode;
+					IndexResultNode resultNode = n as IndexResultNode;
+					if (storageNode != null)
+					{
+						storages.Add(storageNode.Storage);
+					}
+					else if (resultNode != null)
+					{
+						OpenStorage(resultNode.URLfromDB, storages, objectsToDispose);
+					}
 				}
+				Export(storages);
 			}
-			Export(storages);
+			catch (Exception ex)
+			{
+				ExplorerManager.OnProcessException(ex);
+			}
+			finally
+			{
+				URLNavigator.ClearObjectsToDispose(objectsToDispose);
+			}
+		}
+
+		/// <summary>
+		/// Adds the storage of a URL, opened apart from the tree, to storages; it and the storages
+		/// opened on the way go to objectsToDispose.
+		/// </summary>
+		private static void OpenStorage(string url, List<StorageWrapper> storages, List<IDisposable> objectsToDispose)
+		{
+			List<IDisposable> opened;
+			StorageWrapper storage = URLNavigator.OpenStorageByURL(url, out opened);
+			objectsToDispose.AddRange(opened);
+			if (storage != null)
+			{
+				storages.Add(storage);
+				objectsToDispose.Add(storage);
+			}
 		}
 
 		/// <summary>
@@ -340,14 +384,7 @@ namespace Commander
 			{
 				foreach (SearchResultData result in results)
 				{
-					List<IDisposable> opened;
-					StorageWrapper storage = URLNavigator.OpenStorageByURL(result.Url, out opened);
-					objectsToDispose.AddRange(opened);
-					if (storage != null)
-					{
-						storages.Add(storage);
-						objectsToDispose.Add(storage);
-					}
+					OpenStorage(result.Url, storages, objectsToDispose);
 				}
 				Export(storages);
 			}
@@ -362,7 +399,8 @@ namespace Commander
 		}
 
 		/// <summary>
-		/// Asks for a folder and exports the storages' content into it through the engine.
+		/// Asks for a folder and exports the storages' content into it through the engine, each
+		/// storage directly in the folder.
 		/// </summary>
 		private void Export(List<StorageWrapper> storages)
 		{
@@ -381,7 +419,7 @@ namespace Commander
 					List<string> paths = new List<string>();
 					foreach (StorageWrapper storage in storages)
 					{
-						paths.Add(storage.Name);
+						paths.Add("");
 					}
 					using (UserContext context = new UserContext(Connection.Local))
 					using (StorageContainer options = new StorageContainer())
@@ -497,6 +535,11 @@ namespace Commander
 				BeginInvoke(new MethodInvoker(delegate
 				{
 					SelectNode(node);
+					string item;
+					if (sender.Parameters.TryGetValue("item", out item))
+					{
+						SelectGridItem(item);
+					}
 					string stream;
 					if (sender.Parameters.TryGetValue("stream", out stream))
 					{
@@ -505,6 +548,25 @@ namespace Commander
 				}));
 			};
 			navigator.OpenURL(url);
+		}
+
+		/// <summary>
+		/// Selects the grid's row of the node with this URL name (a record of the shown node) and
+		/// shows its properties.
+		/// </summary>
+		private void SelectGridItem(string urlName)
+		{
+			foreach (BaseGridItem item in grid.Items)
+			{
+				if (string.Equals(item.Node.URLName, urlName, StringComparison.OrdinalIgnoreCase))
+				{
+					grid.SelectedItems.Clear();
+					item.Selected = true;
+					item.EnsureVisible();
+					properties.SelectedObject = item.Node.PropertyBag;
+					return;
+				}
+			}
 		}
 
 		private void SelectChatMessage(IChatMessageNode node, Dictionary<string, string> param)
@@ -545,10 +607,18 @@ namespace Commander
 
 		private void SelectProperty(string category, string name)
 		{
-			SelectProperty(name);
+			SelectProperty(name, false);
 		}
 
-		private void SelectProperty(string name)
+		private void SelectProperty(string stream)
+		{
+			SelectProperty(stream, true);
+		}
+
+		/// <summary>
+		/// Selects the property with this label, or made from the stream of this name.
+		/// </summary>
+		private void SelectProperty(string name, bool byStream)
 		{
 			GridItem root = properties.SelectedGridItem;
 			while (root != null && root.Parent != null)
@@ -563,7 +633,7 @@ namespace Commander
 			{
 				foreach (GridItem item in category.GridItems)
 				{
-					if (item.Label == name)
+					if (byStream ? item.PropertyDescriptor != null && item.PropertyDescriptor.Name == name : item.Label == name)
 					{
 						properties.SelectedGridItem = item;
 						return;
@@ -778,8 +848,12 @@ namespace Commander
 			}
 		}
 
+		/// <summary>
+		/// The grid's columns for rows shown afresh, unsorted.
+		/// </summary>
 		private void SetColumns(List<string> names)
 		{
+			grid.ListViewItemSorter = null;
 			columns = new List<string>();
 			columns.Add("Name");
 			columns.AddRange(names);

@@ -165,11 +165,14 @@ namespace P2CModel.NodesLogic
 		}
 
 		/// <summary>
-		/// The property is headed by the resource PropertyResourcePrefics + its name.
+		/// The property is headed by the resource PropertyResourcePrefics + its name and keeps
+		/// the name as its stream's.
 		/// </summary>
 		protected virtual PropertySpec CreatePropertySpec(string propertyName, string category, object val)
 		{
-			return CreateReadOnlyProperty(PropertyResourcePrefics + propertyName, category, val);
+			PropertySpec propSpec = CreateReadOnlyProperty(PropertyResourcePrefics + propertyName, category, val);
+			propSpec.StreamName = propertyName;
+			return propSpec;
 		}
 
 		protected override IReader CreateReader()

@@ -90,9 +90,14 @@ namespace UtilsLib.PropertyUtils
 			private PropertySpec spec;
 
 			public PropertySpecDescriptor(PropertySpec spec)
-				: base(spec.Name, spec.Attributes)
+				: base(spec.StreamName == null ? spec.Name : spec.StreamName, spec.Attributes)
 			{
 				this.spec = spec;
+			}
+
+			public override string DisplayName
+			{
+				get { return spec.Name; }
 			}
 
 			public override string Category

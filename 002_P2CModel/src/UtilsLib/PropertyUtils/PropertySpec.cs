@@ -4,6 +4,7 @@ namespace UtilsLib.PropertyUtils
 {
 	/// <summary>
 	/// One property shown in a property grid: its name, type, category, description and value.
+	/// A property made from a stream keeps the stream's name apart from the name it shows.
 	/// </summary>
 	public class PropertySpec
 	{
@@ -13,6 +14,7 @@ namespace UtilsLib.PropertyUtils
 		private string description;
 		private object value;
 		private Attribute[] attributes;
+		private string streamName;
 
 		public PropertySpec(string name, Type type, string category, string description, object value)
 		{
@@ -52,6 +54,12 @@ namespace UtilsLib.PropertyUtils
 		{
 			get { return attributes; }
 			set { attributes = value; }
+		}
+
+		public string StreamName
+		{
+			get { return streamName; }
+			set { streamName = value; }
 		}
 	}
 }
