@@ -57,9 +57,9 @@ namespace Tests
 			string ev = Path.Combine(dir, "evidence");
 			string d1 = Path.Combine(ev, "disk1");
 			Put(d1, true, "type=NTFS", "mft_zone_start:long=100", "volume_label:string=SYS");
-			Put(Path.Combine(d1, "windows"), true, "type=NTFS/folder");
-			Put(Path.Combine(d1, "windows", "system32"), true, "type=NTFS/folder");
-			Put(Path.Combine(d1, "windows", "system32", "config"), true, "type=NTFS/folder");
+			Put(Path.Combine(d1, "windows"), true, "type=NTFS/Folder");
+			Put(Path.Combine(d1, "windows", "system32"), true, "type=NTFS/Folder");
+			Put(Path.Combine(d1, "windows", "system32", "config"), true, "type=NTFS/Folder");
 			Put(Path.Combine(d1, "windows", "system32", "config", "system"), false,
 				"detector.Browsers:string=windows;missing;d:\\apps");
 			File.WriteAllText(Path.Combine(d1, "a.txt"), "keyword text");
@@ -71,10 +71,10 @@ namespace Tests
 			string d2 = Path.Combine(ev, "disk2");
 			Put(d2, true, "type=FAT");
 			Put(Path.Combine(d2, "$Free"), true, "type=FAT/FreeSpacesDetected");
-			Put(Path.Combine(d2, "docs"), true, "type=FAT/folder");
+			Put(Path.Combine(d2, "docs"), true, "type=FAT/Folder");
 			Put(Path.Combine(d2, "arc"), true, "type=Archive", "archive_atr_hidden:bool=true", "archive_comment:string=c");
-			Put(Path.Combine(d2, "arc", "z.doc"), false, "type=Archive/file");
-			Put(Path.Combine(d2, "arc", "a"), true, "type=Archive/folder");
+			Put(Path.Combine(d2, "arc", "z.doc"), false, "type=Archive/File");
+			Put(Path.Combine(d2, "arc", "a"), true, "type=Archive/Folder");
 			string chat = Path.Combine(ev, "chat");
 			Put(Path.Combine(chat, "hello1"), false, "type=chat/hello/message", "message time:date=2020-05-01 10:00:00",
 				"message text:string=hi there", "sender nick:string=bob", "receiver_nick:string=ann");
@@ -86,7 +86,7 @@ namespace Tests
 			string web = Path.Combine(ev, "web");
 			Put(Path.Combine(web, "chrome"), true, "type=Chrome/history");
 			Put(Path.Combine(web, "chrome", "h1"), false, "type=Chrome/history/item", "URL:string=http://a.example/");
-			Put(Path.Combine(web, "places1"), false, "type=Firefox/places/record", "visit_type:int=2", "icon:binary=" + Png);
+			Put(Path.Combine(web, "places1"), false, "type=Firefox/Places/record", "visit_type:int=2", "icon:binary=" + Png);
 			Put(Path.Combine(web, "attach"), true, "type=NEMX/attachments");
 			Put(Path.Combine(web, "plugin"), true, "type=NFS/plugin");
 			Put(Path.Combine(web, "ace"), false, "type=Registry/ACE", "ace_sid:string=S-1-5-18", "ace_flags:string=inherit", "owner:string=root");

@@ -284,7 +284,7 @@ namespace Tests
 			{
 				bookmarks.Add(b.Name + "|" + b.URL.Substring(b.URL.LastIndexOf('/') + 1) + "|" + b.Source + "|" + b.Type);
 			}
-			Assert.Equal(new string[] { "f0.txt|f0.txt|Search results|BDTUnknown",
+			Assert.Equal(new string[] { "f0.txt|f0.txt|Search results|BDTFile",
 				"2 search results(f0.txt)|f0.txt|Search results|BDTUnknown",
 				"2 search results(f1.txt)|f1.txt|Search results|BDTUnknown",
 				"|*search&id=" + task.Id + "&page=0&items=3|Search results|BDTSearchResults" }, bookmarks.ToArray());

@@ -155,7 +155,7 @@ namespace Tests
 			SearchResultData a = added[0];
 			Assert.Equal(root.URL + "/docs/a.txt", a.Url);
 			Assert.Equal("a.txt", a.Name);
-			Assert.Equal("file", a.Type);
+			Assert.Equal("File", a.Type);
 			Assert.Equal(Path.Combine(dir, "ev", "docs", "a.txt"), a.Path);
 			SubUrlData subUrl = Assert.Single(a.SubUrls);
 			Assert.Equal(a.Url, subUrl.SubUrl);

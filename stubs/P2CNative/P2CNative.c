@@ -797,7 +797,7 @@ static Storage *storage_make(const char *path, int plugin, const char *defaultTy
 	if (!s->name)
 		s->name = strdup(base_name(path));
 	if (!s->type)
-		s->type = strdup(defaultType ? defaultType : (s->isDir ? "folder" : "file"));
+		s->type = strdup(defaultType ? defaultType : (s->isDir ? "Folder" : "File"));
 	s->bytes = (long)(sizeof(Storage) + strlen(s->path) * 2 + strlen(s->name) + strlen(s->type) + 8);
 	plugin_account(plugin, s->bytes);
 	return s;

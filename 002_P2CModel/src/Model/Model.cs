@@ -156,23 +156,23 @@ namespace P2CModel.Model
 		private void RegisterGenerators()
 		{
 			StorageNodeFactory f = storageNodeFactory;
-			f.Register(new NFSFolderNode.NFSFolderNodeGenerator(), "folder");
-			f.Register(new NFSFileNode.NFSFileNodeGenerator(), "file");
+			f.Register(new NFSFolderNode.NFSFolderNodeGenerator(), "Folder");
+			f.Register(new NFSFileNode.NFSFileNodeGenerator(), "File");
 			f.Register(new NFSPluginRootNode.NFSPluginRootNodeGenerator(), "NFS/plugin");
 			f.Register(new FS_DriveNode.FS_DriveNodeGenerator(), "FS/drive");
 			f.Register(new FS_PartitionNode.FS_PartitionNodeGenerator(), "FS/partition");
 			f.Register(new NTFSRootNode.NTFSRootNodeGenerator(), "NTFS");
-			f.Register(new NTFSFolderNode.NTFSFolderNodeGenerator(), "NTFS/folder");
+			f.Register(new NTFSFolderNode.NTFSFolderNodeGenerator(), "NTFS/Folder");
 			f.Register(new NTFSFreeSpacesFolderNode.NTFSFreeSpacesFolderNodeGenerator(), "NTFS/FreeSpaces", "NTFS/FreeSpacesDetected");
 			f.Register(new FATRootNode.FATRootNodeGenerator(), "FAT");
-			f.Register(new FATFolderNode.FATFolderNodeGenerator(), "FAT/folder");
+			f.Register(new FATFolderNode.FATFolderNodeGenerator(), "FAT/Folder");
 			f.Register(new FATFreeSpacesFolderNode.FATFreeSpacesFolderNodeGenerator(), "FAT/FreeSpaces", "FAT/FreeSpacesDetected");
 			f.Register(new EXTFreeSpacesFolderNode.EXTFreeSpacesFolderNodeGenerator(), "EXT/FreeSpaces", "EXT/FreeSpacesDetected");
 			f.Register(new HFSFreeSpacesFolderNode.HFSFreeSpacesFolderNodeGenerator(), "HFS/FreeSpaces", "HFS/FreeSpacesDetected");
 			f.Register(new HFSFreeSpaceNode.HFSFreeSpaceNodeGenerator(), "HFS/FreeSpace");
 			f.Register(new ArchiveRootNode.ArchiveRootNodeGenerator(), "Archive");
-			f.Register(new ArchiveFolderNode.ArchiveFolderNodeGenerator(), "Archive/folder");
-			f.Register(new ArchiveFileNode.ArchiveFileNodeGenerator(), "Archive/file");
+			f.Register(new ArchiveFolderNode.ArchiveFolderNodeGenerator(), "Archive/Folder");
+			f.Register(new ArchiveFileNode.ArchiveFileNodeGenerator(), "Archive/File");
 			f.Register(new Hello_MessageNode.Hello_MessageNodeGenerator(), "chat/hello/message");
 			f.Register(new Hello_ThumbnailNode.Hello_ThumbnailNodeGenerator(), "chat/hello/thumbnail");
 			f.Register(new ICQ_ProfileNode.ICQ_ProfileNodeGenerator(), "chat/icq/profile", "chat/miranda/profile");
@@ -187,7 +187,7 @@ namespace P2CModel.Model
 			f.Register(new ChromeHistoryItemNode.ChromeHistoryItemNodeGenerator(), "Chrome/history/item");
 			f.Register(new ChromeKeywordsItemNode.ChromeKeywordsItemNodeGenerator(), "Chrome/keywords/item");
 			f.Register(new ChromeAutofillItemsItemNode.ChromeAutofillItemsItemNodeGenerator(), "Chrome/autofill/item");
-			f.Register(new FirefoxPlacesRecordNode.FirefoxPlacesRecordNodeGenerator(), "Firefox/places/record");
+			f.Register(new FirefoxPlacesRecordNode.FirefoxPlacesRecordNodeGenerator(), "Firefox/Places/record");
 			f.Register(new IECacheRootNode.IECacheRootNodeGenerator(), "IECache");
 			f.Register(new IECacheRecordNode.IECacheRecordNodeGenerator(), "IECache/record");
 			f.Register(new NEMX_AttachmentsNode.NEMX_AttachmentsNodeGenerator(), "NEMX/attachments");

@@ -32,7 +32,7 @@ namespace P2CModel.NodesLogic
 			IStorageNodeGenerator generator;
 			if (!generators.TryGetValue(storageType, out generator))
 			{
-				generator = generators[storage.VariantType == StorageVariantType.Folder ? "folder" : "file"];
+				generator = generators[storage.VariantType == StorageVariantType.Folder ? "Folder" : "File"];
 			}
 			return generator;
 		}
