@@ -82,6 +82,10 @@ namespace Tests
 			Assert.Equal("utf-16le", encoding);
 			Detect(Make("c.txt", new byte[] { 0xFE, 0xFF, 0, 0x41 }), null, out encoding);
 			Assert.Equal("utf-16be", encoding);
+			Detect(Make("e.txt", Encoding.Unicode.GetBytes("hello")), null, out encoding);
+			Assert.Equal("utf-16le", encoding);
+			Detect(Make("f.txt", Encoding.BigEndianUnicode.GetBytes("hello")), null, out encoding);
+			Assert.Equal("utf-16be", encoding);
 			Detect(Make("d.txt", new byte[] { 0x68, 0xE9, 0x6C }), null, out encoding);
 			Assert.Equal("windows-1252", encoding);
 		}

@@ -1261,18 +1261,24 @@ EXPORT Error *DetectStream_IStreamDetectorsManager(Processor *self, Stream *st, 
 EXPORT Error *DetectEncoding_IStreamDetectorsManager(Processor *self, Stream *st, StringFn receiver)
 {
 	unsigned char *buf;
-	int64_t n, i = 0;
+	int64_t n, i = 0, j, zeros[2] = { 0, 0 };
 	const char *name = "utf-8";
 	wchar16 *w;
 	CHECK(self, K_DETECTORS);
 	CHECK(st, K_STREAM);
 	buf = malloc(ENCODING_WINDOW);
 	n = stream_pread(st, buf, ENCODING_WINDOW, 0);
+	for (j = 0; j < n; j++)
+		zeros[j % 2] += buf[j] == 0;   /* UTF-16 text without a BOM has its zeros on one side only */
 	if (n >= 3 && buf[0] == 0xEF && buf[1] == 0xBB && buf[2] == 0xBF) {
 		name = "utf-8";
 	} else if (n >= 2 && buf[0] == 0xFF && buf[1] == 0xFE) {
 		name = "utf-16le";
 	} else if (n >= 2 && buf[0] == 0xFE && buf[1] == 0xFF) {
+		name = "utf-16be";
+	} else if (zeros[1] && !zeros[0]) {
+		name = "utf-16le";
+	} else if (zeros[0] && !zeros[1]) {
 		name = "utf-16be";
 	} else {
 		while (i < n) {
