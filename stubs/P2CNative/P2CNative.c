@@ -476,16 +476,16 @@ typedef struct {
 } Plugin;
 
 static Plugin plugins[] = {
-	{ "yahoo_import", "Yahoo Messenger archives (YYYYMMDD-user.dat)", "chat/yahoo", 0x101, 1, 0, CAT_CHAT, det_yahoo },
+	{ "yahoo_import", "Yahoo Messenger archives (YYYYMMDD-user.dat)", "chat/yahoo", 0x101, 0, 0, CAT_CHAT, det_yahoo },
 	{ "skype_import", "Skype history database (main.db)", "chat/skype", 0x102, 0, 1, CAT_CHAT, det_skype },
-	{ "icq03bImport", "ICQ 2003b message base (*.fdt)", "chat/icq", 0x103, 1, 0, CAT_CHAT, det_icq03b },
-	{ "icq_1999-2003a_import", "ICQ 1999-2003a database (*.idx, *.dat)", "chat/icq", 0x104, 1, 0, CAT_CHAT, det_icq99 },
-	{ "icq6Import", "ICQ 6 history (Messages.qdb)", "chat/icq", 0x105, 1, 0, CAT_CHAT, det_icq6 },
-	{ "icq7Import", "ICQ 7 history (Messages.db)", "chat/icq", 0x106, 1, 0, CAT_CHAT, det_icq7 },
+	{ "icq03bImport", "ICQ 2003b message base (*.fdt)", "chat/icq", 0x103, 0, 0, CAT_CHAT, det_icq03b },
+	{ "icq_1999-2003a_import", "ICQ 1999-2003a database (*.idx, *.dat)", "chat/icq", 0x104, 0, 0, CAT_CHAT, det_icq99 },
+	{ "icq6Import", "ICQ 6 history (Messages.qdb)", "chat/icq", 0x105, 0, 0, CAT_CHAT, det_icq6 },
+	{ "icq7Import", "ICQ 7 history (Messages.db)", "chat/icq", 0x106, 0, 0, CAT_CHAT, det_icq7 },
 	{ "miranda_import", "Miranda IM profile (*.dat)", "chat/miranda", 0x107, 0, 0, CAT_CHAT, det_miranda },
-	{ "hello_import", "Hello chat history (*.xml)", "chat/hello", 0x108, 1, 0, CAT_CHAT, det_hello },
-	{ "trillian_import", "Trillian logs (*.log)", "chat/trillian", 0x109, 1, 0, CAT_CHAT, det_trillian },
-	{ "msnImport", "MSN Messenger history (*.xml)", "chat/msn", 0x10A, 1, 0, CAT_CHAT, det_msn },
+	{ "hello_import", "Hello chat history (*.xml)", "chat/hello", 0x108, 0, 0, CAT_CHAT, det_hello },
+	{ "trillian_import", "Trillian logs (*.log)", "chat/trillian", 0x109, 0, 0, CAT_CHAT, det_trillian },
+	{ "msnImport", "MSN Messenger history (*.xml)", "chat/msn", 0x10A, 0, 0, CAT_CHAT, det_msn },
 	{ "aol_import", "AOL personal filing cabinet (*.pfc)", "mail/aol", 0x201, 0, 0, CAT_MAIL, det_aol },
 	{ "edb_import", "Exchange database (*.edb)", "mail/edb", 0x202, 0, 1, CAT_MAIL, det_edb },
 	{ "gw_import", "GroupWise post office (ngwguard.db)", "mail/groupwise", 0x203, 1, 0, CAT_MAIL, det_gw },
@@ -797,7 +797,7 @@ static Storage *storage_make(const char *path, int plugin, const char *defaultTy
 	if (!s->name)
 		s->name = strdup(base_name(path));
 	if (!s->type)
-		s->type = strdup(defaultType ? defaultType : (s->isDir ? "folder" : "file"));
+		s->type = strdup(defaultType ? defaultType : (s->isDir ? "Folder" : "File"));
 	s->bytes = (long)(sizeof(Storage) + strlen(s->path) * 2 + strlen(s->name) + strlen(s->type) + 8);
 	plugin_account(plugin, s->bytes);
 	return s;
@@ -1261,18 +1261,24 @@ EXPORT Error *DetectStream_IStreamDetectorsManager(Processor *self, Stream *st, 
 EXPORT Error *DetectEncoding_IStreamDetectorsManager(Processor *self, Stream *st, StringFn receiver)
 {
 	unsigned char *buf;
-	int64_t n, i = 0;
+	int64_t n, i = 0, j, zeros[2] = { 0, 0 };
 	const char *name = "utf-8";
 	wchar16 *w;
 	CHECK(self, K_DETECTORS);
 	CHECK(st, K_STREAM);
 	buf = malloc(ENCODING_WINDOW);
 	n = stream_pread(st, buf, ENCODING_WINDOW, 0);
+	for (j = 0; j < n; j++)
+		zeros[j % 2] += buf[j] == 0;   /* UTF-16 text without a BOM has its zeros on one side only */
 	if (n >= 3 && buf[0] == 0xEF && buf[1] == 0xBB && buf[2] == 0xBF) {
 		name = "utf-8";
 	} else if (n >= 2 && buf[0] == 0xFF && buf[1] == 0xFE) {
 		name = "utf-16le";
 	} else if (n >= 2 && buf[0] == 0xFE && buf[1] == 0xFF) {
+		name = "utf-16be";
+	} else if (zeros[1] && !zeros[0]) {
+		name = "utf-16le";
+	} else if (zeros[0] && !zeros[1]) {
 		name = "utf-16be";
 	} else {
 		while (i < n) {
