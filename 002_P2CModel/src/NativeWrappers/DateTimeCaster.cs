@@ -5,7 +5,7 @@ namespace P2CModel.NativeWrappers
 	/// <summary>
 	/// A date value of a storage stream.
 	/// </summary>
-	public class DateTimeCaster
+	public class DateTimeCaster : IComparable
 	{
 		private DateTime value;
 
@@ -22,6 +22,11 @@ namespace P2CModel.NativeWrappers
 		public static explicit operator DateTime(DateTimeCaster caster)
 		{
 			return caster.value;
+		}
+
+		public int CompareTo(object obj)
+		{
+			return value.CompareTo(((DateTimeCaster)obj).value);
 		}
 
 		public override string ToString()
