@@ -255,6 +255,9 @@ namespace Tests
 			Click(new StorageContextMenu(a), null, "Add MD5 to hash list...", MD5Form);
 			Assert.Equal(new string[] { "bad " + A + "mine", "bad " + B + "b.txt from folder docs was added by ann" },
 				list.Hashes.Select(h => h.Group + " " + h.MD5 + " " + h.Description));
+			Click(new StorageContextMenu(a), null, "Add MD5 to hash list...", f => { F<ComboBox>(f, "comboBoxList").Text = "new"; MD5Form(f); });
+			Assert.Equal(new string[] { "new bad " + A + "mine" }, Model.MainModel.ActiveCase.HashesRootNode.Nodes.Cast<DatabaseRootNode>().Skip(1)
+				.SelectMany(l => l.Hashes.Select(h => l.Name + " " + h.Group + " " + h.MD5 + " " + h.Description)));
 
 			Click(new StorageContextMenu(docs), null, "Show sorted files");
 			Click(new StorageContextMenu(docs), null, "Clear file sorting");

@@ -15,7 +15,7 @@ namespace CommanderControlLib.Forms
 	public class IndexedMD5Form : Form
 	{
 		/// <summary>
-		/// The hash list chosen, set on OK.
+		/// The hash list chosen, or made from the name typed, set on OK.
 		/// </summary>
 		public DatabaseRootNode tablenode;
 
@@ -44,7 +44,7 @@ namespace CommanderControlLib.Forms
 				comboBoxList.Items.Add(list);
 			}
 			comboBoxList.DisplayMember = "Name";
-			comboBoxList.DropDownStyle = ComboBoxStyle.DropDownList;
+			comboBoxList.DropDownStyle = ComboBoxStyle.DropDown;
 			if (comboBoxList.Items.Count > 0)
 			{
 				comboBoxList.SelectedIndex = 0;
@@ -66,7 +66,6 @@ namespace CommanderControlLib.Forms
 			labelDescription.Text = ResourceManager.GetHeader("IndexedMD5Form.labelDescription");
 			buttonOK.Text = ResourceManager.GetHeader("OK");
 			buttonCancel.Text = ResourceManager.GetHeader("Cancel");
-			buttonOK.DialogResult = DialogResult.OK;
 			buttonCancel.DialogResult = DialogResult.Cancel;
 			buttonOK.Click += new EventHandler(buttonOK_Click);
 			this.AcceptButton = buttonOK;
@@ -92,7 +91,20 @@ namespace CommanderControlLib.Forms
 
 		private void buttonOK_Click(object sender, EventArgs e)
 		{
-			tablenode = (DatabaseRootNode)comboBoxList.SelectedItem;
+			// A name that is no list's makes a new list; no name and no list keeps the dialog open.
+			int index = comboBoxList.FindStringExact(comboBoxList.Text);
+			if (index >= 0)
+			{
+				tablenode = (DatabaseRootNode)comboBoxList.Items[index];
+			}
+			else if (comboBoxList.Text.Length > 0)
+			{
+				tablenode = Model.MainModel.ActiveCase.HashesRootNode.CreateList(comboBoxList.Text);
+			}
+			if (tablenode != null)
+			{
+				this.DialogResult = DialogResult.OK;
+			}
 		}
 	}
 }
