@@ -297,8 +297,8 @@ namespace Tests
 			Assert.True(files.CreateSortingValue(new DateTime(2020, 1, 1, 10, 0, 0)).Equals(files.CreateSortingValue(new DateTime(2020, 1, 1, 23, 59, 0))));
 			Assert.False(files.CreateSortingValue(new DateTime(2020, 1, 1)).Equals(files.CreateSortingValue(new DateTime(2020, 1, 2))));
 			Assert.Throws<ArgumentException>(() => files.CreateSortingValue(1).CompareTo(1));
-			Put(Path.Combine(dir, "zip", "old"), false, "type=Archive/file", "archive_modified:date=2018-12-31 10:00:00");
-			Put(Path.Combine(dir, "zip", "new"), false, "type=Archive/file", "archive_modified:date=2020-01-01 10:00:00");
+			Put(Path.Combine(dir, "zip", "old"), false, "type=Archive/File", "archive_modified:date=2018-12-31 10:00:00");
+			Put(Path.Combine(dir, "zip", "new"), false, "type=Archive/File", "archive_modified:date=2020-01-01 10:00:00");
 			INode zip = Mount(Path.Combine(dir, "case"), Path.Combine(dir, "zip")).Nodes[0];
 			Assert.True(files.CreateSortingValue(Property(Child(zip, "old"), "Modified")).CompareTo(files.CreateSortingValue(Property(Child(zip, "new"), "Modified"))) < 0);
 		}
