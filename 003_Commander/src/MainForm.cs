@@ -324,48 +324,21 @@ namespace Commander
 		{
 			INodeCollection exported = nodes != null && nodes.Count > 0 ? nodes : new INodeCollection(node);
 			List<StorageWrapper> storages = new List<StorageWrapper>();
-			List<IDisposable> objectsToDispose = new List<IDisposable>();
-			try
+			List<string> urls = new List<string>();
+			foreach (INode n in exported)
 			{
-				foreach (INode n in exported)
+				StorageNode storageNode = n as StorageNode;
+				IndexResultNode resultNode = n as IndexResultNode;
+				if (storageNode != null)
 				{
-					StorageNode storageNode = n as StorageNode;
-					IndexResultNode resultNode = n as IndexResultNode;
-					if (storageNode != null)
-					{
-						storages.Add(storageNode.Storage);
-					}
-					else if (resultNode != null)
-					{
-						OpenStorage(resultNode.URLfromDB, storages, objectsToDispose);
-					}
+					storages.Add(storageNode.Storage);
 				}
-				Export(storages);
+				else if (resultNode != null)
+				{
+					urls.Add(resultNode.URLfromDB);
+				}
 			}
-			catch (Exception ex)
-			{
-				ExplorerManager.OnProcessException(ex);
-			}
-			finally
-			{
-				URLNavigator.ClearObjectsToDispose(objectsToDispose);
-			}
-		}
-
-		/// <summary>
-		/// Adds the storage of a URL, opened apart from the tree, to storages; it and the storages
-		/// opened on the way go to objectsToDispose.
-		/// </summary>
-		private static void OpenStorage(string url, List<StorageWrapper> storages, List<IDisposable> objectsToDispose)
-		{
-			List<IDisposable> opened;
-			StorageWrapper storage = URLNavigator.OpenStorageByURL(url, out opened);
-			objectsToDispose.AddRange(opened);
-			if (storage != null)
-			{
-				storages.Add(storage);
-				objectsToDispose.Add(storage);
-			}
+			Export(storages, urls);
 		}
 
 		/// <summary>
@@ -378,13 +351,32 @@ namespace Commander
 				BeginInvoke(new ExportSearchResultsDelegate(ExportSearchResults), results);
 				return;
 			}
-			List<StorageWrapper> storages = new List<StorageWrapper>();
+			List<string> urls = new List<string>();
+			foreach (SearchResultData result in results)
+			{
+				urls.Add(result.Url);
+			}
+			Export(new List<StorageWrapper>(), urls);
+		}
+
+		/// <summary>
+		/// Exports the storages with those of the URLs, opened apart from the tree for the export.
+		/// </summary>
+		private void Export(List<StorageWrapper> storages, List<string> urls)
+		{
 			List<IDisposable> objectsToDispose = new List<IDisposable>();
 			try
 			{
-				foreach (SearchResultData result in results)
+				foreach (string url in urls)
 				{
-					OpenStorage(result.Url, storages, objectsToDispose);
+					List<IDisposable> opened;
+					StorageWrapper storage = URLNavigator.OpenStorageByURL(url, out opened);
+					objectsToDispose.AddRange(opened);
+					if (storage != null)
+					{
+						storages.Add(storage);
+						objectsToDispose.Add(storage);
+					}
 				}
 				Export(storages);
 			}
