@@ -543,8 +543,8 @@ namespace Commander
 		}
 
 		/// <summary>
-		/// Selects the grid's row of the node with this URL name (a record of the shown node) and
-		/// shows its properties.
+		/// Selects the grid's row of the node with this URL name (a record of the shown node); the
+		/// grid's selection handler shows its properties.
 		/// </summary>
 		private void SelectGridItem(string urlName)
 		{
@@ -555,7 +555,6 @@ namespace Commander
 					grid.SelectedItems.Clear();
 					item.Selected = true;
 					item.EnsureVisible();
-					properties.SelectedObject = item.Node.PropertyBag;
 					return;
 				}
 			}
