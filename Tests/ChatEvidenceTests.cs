@@ -280,12 +280,18 @@ namespace Tests
 				}
 				using (RegistryKey k = Registry.CurrentUser.CreateSubKey(Run))
 				{
-					k.SetValue("Miranda IM", mir);
+					k.SetValue("Miranda IM", "\"" + mir + "/miranda32.exe\"");
 				}
 				Search("tabPageRegistry", "buttonStartReg");
 				Assert.Equal(new string[] { "Skype|" + ann, "Miranda IM|" + mir }, Rows("dataGridViewReg").ToArray());
 				Assert.Equal("2 base(s) found.", F<Label>(form, "labelStatusReg").Text);
 				Assert.Single(errors);
+
+				// A folder search afterwards leaves the registry's bases to be mounted.
+				F<TextBox>(form, "textBoxDest").Text = Path.Combine(dir, "appdata");
+				Search("tabPagePath", "buttonSearch");
+				MountFound(new Log(), "tabPageRegistry", "dataGridViewReg");
+				Assert.Equal(new string[] { "ann", "mirandaapp" }, Model.MainModel.ActiveCase.CaseNode.Nodes.Select(n => n.Name).OrderBy(n => n).ToArray());
 			}
 			finally
 			{
@@ -298,12 +304,12 @@ namespace Tests
 			}
 		}
 
-		void MountFound(Log log)
+		void MountFound(Log log, string tab = "tabPagePath", string grid = "dataGridView")
 		{
-			F<TabControl>(form, "tabControl1").SelectedTab = F<TabPage>(form, "tabPagePath");
+			F<TabControl>(form, "tabControl1").SelectedTab = F<TabPage>(form, tab);
 			F<TabControl>(form, "tabControl1").Focus();
 			Application.DoEvents();
-			F<DataGridView>(form, "dataGridView").SelectAll();
+			F<DataGridView>(form, grid).SelectAll();
 			Trace.Listeners.Add(log);
 			try
 			{
