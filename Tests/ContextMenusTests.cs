@@ -85,14 +85,15 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The node of path in the evidence folder ev (docs: a.txt, b.txt, sub/c.txt), mounted
-		/// with the plugin, read.
+		/// The node of path in the evidence folder ev (docs: a.txt, b.txt, d.txt the same as a.txt,
+		/// sub/c.txt), mounted with the plugin, read.
 		/// </summary>
 		private INode Mount(string ev, string path, string plugin)
 		{
 			Directory.CreateDirectory(Path.Combine(dir, "ev/docs/sub"));
 			File.WriteAllText(Path.Combine(dir, "ev/docs/a.txt"), "alpha");
 			File.WriteAllText(Path.Combine(dir, "ev/docs/b.txt"), "beta");
+			File.WriteAllText(Path.Combine(dir, "ev/docs/d.txt"), "alpha");
 			File.WriteAllText(Path.Combine(dir, "ev/docs/sub/c.txt"), "gamma");
 			ObjectRef<P2CModel.Nodes.Storage.Case.MountPointNode> mountPoint = new ObjectRef<P2CModel.Nodes.Storage.Case.MountPointNode>(null);
 			Model.MainModel.OpenCase(Path.Combine(dir, "case")).CaseNode.CreateMountPoint(Path.Combine(dir, ev), null,
@@ -319,7 +320,7 @@ namespace Tests
 			List<INode> results = new List<INode>();
 			foreach (List<IndexResult> type in Model.MainModel.ActiveCase.Provider.GetSortedFiles(docs.URL).Values)
 				results.AddRange(type.Select(r => (INode)new IndexResultNode(null, r, Model.MainModel.ActiveCase.Provider)));
-			BaseGridItem row = Grid(results, "a.txt", "b.txt");
+			BaseGridItem row = Grid(results, "a.txt", "b.txt", "d.txt");
 			ReportResultContextMenu menu = new ReportResultContextMenu(row.Node);
 			Assert.Equal("Acquire|Add MD5 to hash list...", Items(menu, row));
 			Assert.False(F<ToolStripMenuItem>(menu, "menuItemAddMD5").Enabled);
@@ -336,8 +337,8 @@ namespace Tests
 				Find(f, c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown).Text = csv;
 				Press(f, "Save");
 			});
-			Assert.Equal(new string[] { "\"Note\"", "\"say \"\"hi\"\"\"", "\"say \"\"hi\"\"\"" }, File.ReadAllLines(csv));
-			Assert.Equal(new string[] { "export |a.txt,b.txt" }, log);
+			Assert.Equal(new string[] { "\"Note\"", "\"say \"\"hi\"\"\"", "\"say \"\"hi\"\"\"", "\"say \"\"hi\"\"\"" }, File.ReadAllLines(csv));
+			Assert.Equal(new string[] { "export |a.txt,b.txt,d.txt" }, log);
 		}
 	}
 }

@@ -93,9 +93,9 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                                 strBuilder.Append(" was added by ");
                                 strBuilder.Append(investigator);
                             }
-                            // A duplicate MD5 in the selection makes Add throw before the group is
-                            // saved.
-                            dict.Add(node.IndexResult.MD5, strBuilder.ToString());
+                            // A file whose MD5 is already in the group keeps the first description.
+                            if (!dict.ContainsKey(node.IndexResult.MD5))
+                                dict.Add(node.IndexResult.MD5, strBuilder.ToString());
                         }
                     }
                     dialog.tablenode.AddGroupMD5(group, dict);

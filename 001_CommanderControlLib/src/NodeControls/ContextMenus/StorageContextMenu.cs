@@ -509,14 +509,15 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                                         strBuilder.Append(" was added by ");
                                         strBuilder.Append(investigator);
                                     }
-                                    // Two entries with the same MD5 make Dictionary.Add throw, and
-                                    // the whole group is then left unsaved.
-                                    dict.Add(iresNode.IndexResult.MD5, strBuilder.ToString());
+                                    // A file whose MD5 is already in the group keeps the first
+                                    // description.
+                                    if (!dict.ContainsKey(iresNode.IndexResult.MD5))
+                                        dict.Add(iresNode.IndexResult.MD5, strBuilder.ToString());
                                 }
                             }
                             dialog.tablenode.AddGroupMD5(group, dict);
                         }
-                        else
+                        else if (indexNodeCollection.Count == 1)
                         {
                             dialog.tablenode.AddGroupMD5(dialog.Group, ((IndexResultNode)indexNodeCollection[0]).IndexResult.MD5, dialog.Description);
                         }
