@@ -204,7 +204,7 @@ namespace Tests
 			INode miranda = Child(root, "chat/miranda");
 			Assert.Equal("Male", Property(miranda, "Gender"));
 			Assert.Equal("ICQ", Category(miranda, "Nick name"));
-			Assert.Null(Category(miranda, "Age"));
+			Assert.Equal("General", Category(miranda, "Age"));
 			Assert.Equal("alan", TypeDescriptor.GetProperties(miranda.PropertyBag)["owner_msn_nick"].GetValue(null));
 			Assert.Contains("E-mail", ((IGridNode)miranda).PropertiesColumnsNames);
 			Assert.DoesNotContain("E-mail", ((IGridNode)icq).PropertiesColumnsNames);
@@ -218,7 +218,7 @@ namespace Tests
 			Assert.Equal("NTFS", Category(disk1, "Volume label"));
 			INode arc = Child(root, "disk2/arc");
 			Assert.Equal("Attributes", Category(arc, "Hidden"));
-			Assert.Null(Category(arc, "Comment"));
+			Assert.Equal("General", Category(arc, "Comment"));
 
 			RegistryACESecurityNode ace = (RegistryACESecurityNode)Child(root, "web/ace");
 			Assert.Equal("S-1-5-18", ace.SID);

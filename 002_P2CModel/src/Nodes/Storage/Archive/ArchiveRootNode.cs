@@ -119,9 +119,11 @@ namespace P2CModel.Nodes.Storage.Archive
         {
             object value = val;
             string c = category;
-            // TryGetValue overwrites c. A property not in the map gets a null category, not the
-            // one passed in.
-            categoriesMap.TryGetValue(propertyName, out c);
+            // A property not in the map keeps the category passed in.
+            if (!categoriesMap.TryGetValue(propertyName, out c))
+            {
+                c = category;
+            }
 
             return base.CreatePropertySpec(propertyName, c, value);
         }

@@ -120,8 +120,19 @@ namespace P2CModel.Nodes.Storage.Archive
 			return this.value.Equals(sortValObj.value);
 		}
 
+		/// <summary>
+		/// Dates hash by their day, as Equals compares them.
+		/// </summary>
 		public override int GetHashCode()
 		{
+			if (this.value is DateTime)
+			{
+				return ((DateTime)this.value).Date.GetHashCode();
+			}
+			if (this.value is Native.DateTimeCaster)
+			{
+				return ((Native.DateTimeCaster)this.value).Value.Date.GetHashCode();
+			}
 			return this.value.GetHashCode();
 		}
 

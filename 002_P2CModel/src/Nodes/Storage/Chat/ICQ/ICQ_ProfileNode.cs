@@ -162,10 +162,11 @@ namespace P2CModel.Nodes.Storage.Chat.ICQ
 
             if (storageType.StartsWith("chat/miranda"))
             {
-                // If the name is not in the map, TryGetValue sets c to null and the category
-                // passed in is lost. So for miranda storages, unmapped properties get a null
-                // category.
-                categoriesMap.TryGetValue(propertyName, out c);
+                // A name not in the map keeps the category passed in.
+                if (!categoriesMap.TryGetValue(propertyName, out c))
+                {
+                    c = category;
+                }
                 return base.CreatePropertySpec(propertyName, c, value);
             }
 
