@@ -52,7 +52,8 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A drive below the threshold is reported once, not at every poll.
+		/// A drive below the threshold is reported once, not at every poll, though a missing drive
+		/// before it fails at every poll.
 		/// </summary>
 		[Fact]
 		public void LowDiskSpaceIsReportedOnceADrop()
@@ -60,8 +61,10 @@ namespace Tests
 			FreeSpaceMonitor monitor = new FreeSpaceMonitor(1L << 40, 20);
 			int reported = 0;
 			monitor.LowDiskSpace += delegate(char letter) { Interlocked.Increment(ref reported); };
+			monitor.AddMonitoringDrive('Q');
 			monitor.AddMonitoringDrive(Path.GetPathRoot(dir)[0]);
 			Thread.Sleep(500);
+			monitor.RemoveMonitoringDrive('Q');
 			monitor.RemoveMonitoringDrive(Path.GetPathRoot(dir)[0]);
 			Assert.Equal(1, reported);
 		}

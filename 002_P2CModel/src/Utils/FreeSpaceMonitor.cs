@@ -92,38 +92,45 @@ namespace P2CModel.Utils
                 {
                     foreach (char driveLetter in monitoringDrives)
                     {
-                        DriveInfo driveInfo = new DriveInfo(driveLetter.ToString());
-                        // Only removable and fixed drives are checked. Network, optical and other
-                        // drive types are skipped.
-                        if (driveInfo.DriveType == DriveType.Removable || driveInfo.DriveType == DriveType.Fixed)
+                        // A drive that is not ready or is missing throws when it is read. The
+                        // exception is reported, and the remaining drives are still checked.
+                        try
                         {
-                            // MB here means decimal megabytes. The default 50 gives 50,000,000
-                            // bytes.
-                            if (driveInfo.AvailableFreeSpace < minFreeSpaceMb * 1000 * 1000)
+                            DriveInfo driveInfo = new DriveInfo(driveLetter.ToString());
+                            // Only removable and fixed drives are checked. Network, optical and other
+                            // drive types are skipped.
+                            if (driveInfo.DriveType == DriveType.Removable || driveInfo.DriveType == DriveType.Fixed)
                             {
-                                // The drive is recorded only when a handler exists. With no
-                                // subscriber, the drive stays unrecorded and is reported later,
-                                // once a handler is added.
-                                if (dc != null && !detectedDrives.Contains(driveLetter))
+                                // MB here means decimal megabytes. The default 50 gives 50,000,000
+                                // bytes.
+                                if (driveInfo.AvailableFreeSpace < minFreeSpaceMb * 1000 * 1000)
                                 {
-                                    detectedDrives.Add(driveLetter);
-                                    dc(driveLetter);
+                                    // The drive is recorded only when a handler exists. With no
+                                    // subscriber, the drive stays unrecorded and is reported later,
+                                    // once a handler is added.
+                                    if (dc != null && !detectedDrives.Contains(driveLetter))
+                                    {
+                                        detectedDrives.Add(driveLetter);
+                                        dc(driveLetter);
+                                    }
+                                }
+                                else if (detectedDrives.Contains(driveLetter))
+                                {
+                                    // Once the drive has enough space again, it is cleared, so a later
+                                    // drop is reported again.
+                                    detectedDrives.Remove(driveLetter);
                                 }
                             }
-                            else if (detectedDrives.Contains(driveLetter))
-                            {
-                                // Once the drive has enough space again, it is cleared, so a later
-                                // drop is reported again.
-                                detectedDrives.Remove(driveLetter);
-                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Model.Model.MainModel.OnProcessException(ex);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                // A drive that is not ready or is missing throws when its properties are read. The
-                // exception is reported, and the remaining drives wait for the next tick.
                 Model.Model.MainModel.OnProcessException(ex);
             }
             finally
