@@ -252,20 +252,24 @@ namespace Tests
 			string url = root.URL + "/docs/f0.txt";
 			Tree.Nodes[1].Expand();
 			Tree.Nodes[1].Nodes[0].Expand();
+			// A selection is viewed after a pause, and View views it again.
 			Tree.Nodes[1].Nodes[0].Nodes[1].Selected = true;
-			Menu("miViewFile");
 			Pump(delegate { return events.Count > 0; });
-			Assert.Equal("view " + url + " binary_file", events[0]);
+			Menu("miViewFile");
+			Pump(delegate { return events.Count > 1; });
+			Assert.Equal(new string[] { "view " + url + " binary_file", "view " + url + " binary_file" }, events.ToArray());
 			Menu("miCopyURL");
 			Assert.Equal(url + "?start=9&len=7&stream=binary_file", Clipboard.GetText());
 			Menu("miNavigate");
-			Assert.Equal("open " + url, events[1]);
+			Assert.Equal("open " + url, events[2]);
 
 			Show(3, NodesTests.Child(root, "chat"));
 			Tree.Nodes[0].Selected = true;
+			Pump(delegate { return events.Count > 3; });
 			Menu("miViewFile");
-			Pump(delegate { return events.Count > 2; });
-			Assert.Equal("chat " + root.URL + "/chat/m1", events[2]);
+			Pump(delegate { return events.Count > 4; });
+			Assert.Equal("chat " + root.URL + "/chat/m1", events[3]);
+			Assert.Equal(events[3], events[4]);
 		}
 
 		[Fact]

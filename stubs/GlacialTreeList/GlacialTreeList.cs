@@ -23,6 +23,11 @@ namespace GlacialComponents.Controls.GlacialTreeList
 		public event GTLBeforeSelectDelegate BeforeSelect;
 
 		/// <summary>
+		/// Raised after a node has been selected
+		/// </summary>
+		public event TreeViewEventHandler AfterSelect;
+
+		/// <summary>
 		/// Raised before a node's children are shown, so the handler can fill them in
 		/// </summary>
 		public event GTLEventHandler BeforeExpand;
@@ -595,6 +600,7 @@ namespace GlacialComponents.Controls.GlacialTreeList
 				return false;
 			}
 			selectedNodes.Add(node);
+			OnAfterSelect(new TreeViewEventArgs(null));
 			return true;
 		}
 
@@ -615,6 +621,7 @@ namespace GlacialComponents.Controls.GlacialTreeList
 			}
 			selectedNodes.Clear();
 			selectedNodes.Add(node);
+			OnAfterSelect(new TreeViewEventArgs(null));
 		}
 
 		void ToggleExpand(GTLTreeNode node)
@@ -634,6 +641,14 @@ namespace GlacialComponents.Controls.GlacialTreeList
 			if (BeforeSelect != null)
 			{
 				BeforeSelect(this, args);
+			}
+		}
+
+		protected virtual void OnAfterSelect(TreeViewEventArgs args)
+		{
+			if (AfterSelect != null)
+			{
+				AfterSelect(this, args);
 			}
 		}
 

@@ -311,6 +311,7 @@ namespace CommanderControlLib.Controls.Search
             // events
             toolStripButtons.ItemClicked += new ToolStripItemClickedEventHandler(toolStripButtons_ItemClicked);
             treeViewResults.BeforeSelect += new GTLBeforeSelectDelegate(treeViewResults_BeforeSelect);
+            treeViewResults.AfterSelect += new TreeViewEventHandler(treeViewResults_AfterSelect);
             treeViewResults.MouseUp += new MouseEventHandler(treeViewResults_MouseUp);
             treeViewResults.KeyDown += new KeyEventHandler(treeViewResults_KeyDown);
             treeViewResults.KeyUp += new KeyEventHandler(treeViewResults_KeyUp);
