@@ -229,7 +229,7 @@ namespace Tests
 			Assert.Equal(ev, Config.LastEvidenceFolder);
 
 			// The example's chat/logs holds a Hello, a Miranda and a Trillian base.
-			F<TextBox>(form, "textBoxDest").Text = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ChatEvidenceTests).Assembly.Location), "../../../../003_Commander/Example/evidence/chat/logs"));
+			F<TextBox>(form, "textBoxDest").Text = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ChatEvidenceTests).Assembly.Location), "../../../../Commander/Example/evidence/chat/logs"));
 			Search("tabPagePath", "buttonSearch");
 			Assert.Equal("3 base(s) found.", F<Label>(form, "labelStatusPath").Text);
 		}
