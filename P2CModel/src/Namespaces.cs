@@ -1,4 +1,4 @@
-// Namespaces that the first commit's files import and take no type from.
+// Namespaces that files import and take no type from.
 namespace P2CModel.Commands { }
 namespace P2CModel.Jobs { }
 namespace P2CModel.Nodes.Parsers { }

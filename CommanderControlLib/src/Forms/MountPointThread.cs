@@ -31,7 +31,7 @@ namespace CommanderControlLib.Forms
         /// Each key is a plugin id and each value its list of sources, all mounted with the same
         /// source type. addedEvidenceCount starts as the total number of sources.
         /// </summary>
-        public MountPointThread(Dictionary<string, List<string>> sources, MountSourceType mountSouirceType, Form parentForm, Connection connection, ObjectRef<bool> formSyncLock)
+        public MountPointThread(Dictionary<string, List<string>> sources, MountSourceType mountSourceType, Form parentForm, Connection connection, ObjectRef<bool> formSyncLock)
         {
             this.sources = new Dictionary<string, List<MountSource>>();
             foreach (string plugin in sources.Keys)
@@ -39,7 +39,7 @@ namespace CommanderControlLib.Forms
                 this.sources.Add(plugin, new List<MountSource>());
                 foreach (string src in sources[plugin])
                 {
-                    this.sources[plugin].Add(new MountSource(src, mountSouirceType));
+                    this.sources[plugin].Add(new MountSource(src, mountSourceType));
                     addedEvidenceCount++;
                 }
             }
@@ -260,14 +260,14 @@ namespace CommanderControlLib.Forms
             public string source;
             public MountSourceType mountSourceType;
 
-            public MountSource(string so, int mountType)
-                : this(so, (MountSourceType)mountType)
+            public MountSource(string source, int mountType)
+                : this(source, (MountSourceType)mountType)
             {
             }
 
-            public MountSource(string so, MountSourceType mountType)
+            public MountSource(string source, MountSourceType mountType)
             {
-                this.source = so;
+                this.source = source;
                 this.mountSourceType = mountType;
             }
         }

@@ -1,7 +1,7 @@
 namespace CommanderControlLib.Views
 {
   /// <summary>
-  /// Reports progress as a percentage in pers; the shown code sets no range check.
+  /// Reports progress as a percentage in percent; no range is checked.
   /// </summary>
-  public delegate void ProgressDelegate(int pers);
+  public delegate void ProgressDelegate(int percent);
 }

@@ -70,21 +70,21 @@ namespace P2CModel.NativeWrappers
 		{
 			// Each storage gets a descriptor whose pinned pointer goes into the array passed to
 			// native code.
-			List<VariantDescriptorInfo> sVarStorageArray = new List<VariantDescriptorInfo>();
-            foreach (StorageWrapper vd in storages)
-                sVarStorageArray.Add(VariantDescriptorInfo.Create(vd));
+			List<VariantDescriptorInfo> descriptors = new List<VariantDescriptorInfo>();
+            foreach (StorageWrapper storage in storages)
+                descriptors.Add(VariantDescriptorInfo.Create(storage));
 
 			// The guard keeps the descriptors pinned only for the native call and frees them when
 			// the block ends.
-			using (GCHandleArrayGuard vad = new GCHandleArrayGuard(sVarStorageArray))
+			using (GCHandleArrayGuard guard = new GCHandleArrayGuard(descriptors))
 			{
 				BaseNativeException.Dispatch(ExportByPathDirect_ExportProcessor(
 					self,
 					ctx.Self,
 					pluginId,
-					vad.PtrArray,
+					guard.PtrArray,
 					paths.ToArray(),
-					sVarStorageArray.Count,
+					descriptors.Count,
 					options.Self,
 					fullPath,
 					enumObserver.Self, databaseUrls.ToArray()));
@@ -114,7 +114,6 @@ namespace P2CModel.NativeWrappers
 				// Flush so the whole buffer is in the stream before its contents are read.
 				writer.Flush();
 
-				string s_fullPath = fullPath;
                 BaseNativeException.Dispatch(ExportByURL_ExportProcessor(
 					self,
 					ctx.Self,
@@ -125,7 +124,7 @@ namespace P2CModel.NativeWrappers
 					stream.Length,
 					rootStorage.Self,
 					(int)rootStorage.VariantType,
-					options.Self, s_fullPath, exportSession.SessionObserver.Self)); 
+					options.Self, fullPath, exportSession.SessionObserver.Self)); 
 			}
 		}
 
@@ -133,11 +132,11 @@ namespace P2CModel.NativeWrappers
 			string pluginId, List<StorageWrapper> storages, List<string> paths, StorageContainer options, 
 			string fullPath, List<string> databaseUrls)
 		{
-			List<VariantDescriptorInfo> sVarStorageArray = new List<VariantDescriptorInfo>();
-			foreach(StorageWrapper vd in storages)
-				sVarStorageArray.Add(VariantDescriptorInfo.Create(vd));
+			List<VariantDescriptorInfo> descriptors = new List<VariantDescriptorInfo>();
+			foreach(StorageWrapper storage in storages)
+				descriptors.Add(VariantDescriptorInfo.Create(storage));
 
-			using(GCHandleArrayGuard vad = new GCHandleArrayGuard(sVarStorageArray))
+			using(GCHandleArrayGuard guard = new GCHandleArrayGuard(descriptors))
 			{
 				BaseNativeException.Dispatch(ExportByPath_ExportProcessor(
 					self,
@@ -145,9 +144,9 @@ namespace P2CModel.NativeWrappers
 					exportSession.SessionId,
 					exportSession.Description,
 					pluginId,
-					vad.PtrArray,
+					guard.PtrArray,
 					paths.ToArray(),
-					sVarStorageArray.Count,
+					descriptors.Count,
 					options.Self, fullPath, exportSession.SessionObserver.Self, databaseUrls.ToArray())); 
 			}
 		}

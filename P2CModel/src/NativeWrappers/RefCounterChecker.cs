@@ -12,8 +12,8 @@ namespace P2CModel.NativeWrappers
 	public class RefCounterChecker
 	{
 		/// <summary>
-		/// The stack trace slot is always null in the shown code, since Add stores null; access is
-		/// guarded by locking this list.
+		/// The stack trace slot is always null, since Add stores null; access is guarded by locking
+		/// this list.
 		/// </summary>
 		private static List<KeyValuePair<ResourceWrapper, System.Diagnostics.StackTrace>> resources = new List<KeyValuePair<ResourceWrapper, System.Diagnostics.StackTrace>>();
 		
@@ -107,8 +107,7 @@ namespace P2CModel.NativeWrappers
                         KeyValuePair<ResourceWrapper, System.Diagnostics.StackTrace>[] resourcesArray = resources.ToArray();
                         foreach (KeyValuePair<ResourceWrapper, System.Diagnostics.StackTrace> itm in resourcesArray)
                         {
-                            ResourceWrapper ptr = itm.Key;
-                            ptr.Dispose();
+                            itm.Key.Dispose();
                         }
 
                         throw exception;

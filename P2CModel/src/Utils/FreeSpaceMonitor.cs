@@ -19,7 +19,7 @@ namespace P2CModel.Utils
 
         private object syncObj = new object();
 
-        LowDiskSpaceDelegate dc;
+        LowDiskSpaceDelegate lowDiskSpace;
         long minFreeSpaceMb;
 
         public event LowDiskSpaceDelegate LowDiskSpace
@@ -29,12 +29,12 @@ namespace P2CModel.Utils
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                dc += value;
+                lowDiskSpace += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                dc -= value;
+                lowDiskSpace -= value;
             }
         }
 
@@ -108,10 +108,10 @@ namespace P2CModel.Utils
                                     // The drive is recorded only when a handler exists. With no
                                     // subscriber, the drive stays unrecorded and is reported later,
                                     // once a handler is added.
-                                    if (dc != null && !detectedDrives.Contains(driveLetter))
+                                    if (lowDiskSpace != null && !detectedDrives.Contains(driveLetter))
                                     {
                                         detectedDrives.Add(driveLetter);
-                                        dc(driveLetter);
+                                        lowDiskSpace(driveLetter);
                                     }
                                 }
                                 else if (detectedDrives.Contains(driveLetter))

@@ -130,15 +130,15 @@ namespace CommanderControlLib.Controls.Search
             get
             {
                 // Only top-level result nodes are returned, and selected child nodes are skipped.
-                List<SearchResultTreeNode> rtl = new List<SearchResultTreeNode>();
+                List<SearchResultTreeNode> resultNodes = new List<SearchResultTreeNode>();
                 foreach (GTLTreeNode n in treeViewResults.SelectedNodes)
                 {
                     if (n is SearchResultTreeNode)
                     {
-                        rtl.Add((SearchResultTreeNode)n);
+                        resultNodes.Add((SearchResultTreeNode)n);
                     }
                 }
-                return rtl;
+                return resultNodes;
             }
         }
 
@@ -816,7 +816,7 @@ namespace CommanderControlLib.Controls.Search
                     try
                     {
                         treeViewResults.BeginUpdate();
-                        AddResutsToTree((IEnumerable<SearchResultData>)src);
+                        AddResultsToTree(src);
                     }
                     finally
                     {
@@ -870,7 +870,7 @@ namespace CommanderControlLib.Controls.Search
         /// Adds search results to tree view
         /// </summary>
         /// <param name="addedResults">search results added</param>
-        private void AddResutsToTree(IEnumerable<SearchResultData> addedResults)
+        private void AddResultsToTree(IEnumerable<SearchResultData> addedResults)
         {
             try
             {
@@ -1043,7 +1043,7 @@ namespace CommanderControlLib.Controls.Search
         /// <returns></returns>
         public bool AreNodesExportable(SelectedGTLTreeNodeCollection nodes)
         {
-            bool rt = false;
+            bool exportable = false;
 
             // A single exportable node in the selection is enough. Child nodes are judged by their
             // owning result.
@@ -1067,13 +1067,13 @@ namespace CommanderControlLib.Controls.Search
                     // of skipExportPrefixes, are never exportable.
                     if (Array.IndexOf(urlShortNames, "Data_Triage") == -1 && !IsSkipExport(stn.Data.Type))
                     {
-                        rt = true;
+                        exportable = true;
                     }
                 }
             }
 
 
-            return rt;
+            return exportable;
         }
 
         static bool IsSkipExport(string type)
@@ -1127,9 +1127,9 @@ namespace CommanderControlLib.Controls.Search
                     if (frm.ShowDialog() == DialogResult.OK)
                     {
                         BookmarkFolderNode folder = (BookmarkFolderNode)frm.SelectedNode;
-                        BookmarkDataType type = 0;
+                        BookmarkDataType type = BookmarkDataType.BDTUnknown;
                         // The first match wins. "NEMX/Message" must be tested before "NEMX", which
-                        // it also contains. If no test matches, the type stays 0.
+                        // it also contains. If no test matches, the type stays BDTUnknown.
                         if (searchResultData.Value.Type.Contains("NEMX/Message"))
                         {
                             type = BookmarkDataType.BDTEmail;
@@ -2002,7 +2002,7 @@ namespace CommanderControlLib.Controls.Search
                     try
                     {
                         treeViewResults.BeginUpdate();
-                        AddResutsToTree((IEnumerable<SearchResultData>)toAdd);
+                        AddResultsToTree(toAdd);
                     }
                     finally
                     {
@@ -2599,8 +2599,8 @@ namespace CommanderControlLib.Controls.Search
 
         private void InitFirst(StorageNode node, string url)
         {
-            Connection connectionNode = NodeUtils.GetConnectionByURL(url);
-            node.InjectionInit(connectionNode, url);
+            Connection connection = NodeUtils.GetConnectionByURL(url);
+            node.InjectionInit(connection, url);
         }
 
         public string BuildPathFromTree(ObjectRef<string> nodeData, ObjectRef<SearchResultData> searchResultData, ObjectRef<bool> openInExternalWindow, ObjectRef<string> urlEndingOutput)

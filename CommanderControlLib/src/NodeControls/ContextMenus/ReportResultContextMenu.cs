@@ -99,7 +99,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                         }
                     }
                     dialog.tablenode.AddGroupMD5(group, dict);
-                    ((DatabaseRootNode)dialog.tablenode).UpdateLastModifiedProperty();
+                    dialog.tablenode.UpdateLastModifiedProperty();
                 }
             }
             catch (Exception ex)

@@ -104,12 +104,12 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 
             // Tracks whether a separator already precedes the acquire section, so at most one
             // separator is added before it.
-            bool needAddSeparator = false;
+            bool separatorAdded = false;
             if (counterManager != null)
             {
                 ContextMenu.Items.Add(new ToolStripSeparator());
                 this.contextMenu.Items.Add(this.menuItemForceComputing);
-                needAddSeparator = true;
+                separatorAdded = true;
             }
             if (NodeTypeAttribute.ContainsNodeTypes(this.node, acquirableTypes))
             {
@@ -117,7 +117,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                 // for drives, but every acquirable node gets it in multi-select.
                 if (this.node.Parent is StorageNode || this.node is FS_DriveNode)
                 {
-                    if (!needAddSeparator)
+                    if (!separatorAdded)
                     {
                         this.contextMenu.Items.Add(this.menuItemSeparatorAq);
                     }
@@ -402,10 +402,10 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                     }
                     // The skip list goes through the connection of the clicked node's mount point,
                     // even when several nodes are selected.
-                    StorageNode sn2 = this.node as StorageNode;
-                    if (sn2 != null && sn2.MountPointNode != null)
+                    StorageNode clickedNode = this.node as StorageNode;
+                    if (clickedNode != null && clickedNode.MountPointNode != null)
                     {
-                        sn2.MountPointNode.Connection.AgentInfoProcessor.SetSkipList(false, skipInfoBuilder.BuildSkipInfo());
+                        clickedNode.MountPointNode.Connection.AgentInfoProcessor.SetSkipList(false, skipInfoBuilder.BuildSkipInfo());
                     }
                 }
             }
@@ -461,7 +461,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 
                     // Runs even when the clicked node has no index result; if indexed children
                     // exist, their form replaces the one built for the node alone.
-                    foreach (INode n in ((BaseContainerNode)snode).Nodes)
+                    foreach (INode n in snode.Nodes)
                     {
                         StorageNode childSNode = n as StorageNode;
                         if (childSNode != null && childSNode.IndexResult != null)
@@ -521,7 +521,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                         {
                             dialog.tablenode.AddGroupMD5(dialog.Group, ((IndexResultNode)indexNodeCollection[0]).IndexResult.MD5, dialog.Description);
                         }
-                        ((DatabaseRootNode)dialog.tablenode).UpdateLastModifiedProperty();
+                        dialog.tablenode.UpdateLastModifiedProperty();
                     }
                 }
             }

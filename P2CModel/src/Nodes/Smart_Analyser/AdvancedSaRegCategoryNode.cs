@@ -120,11 +120,11 @@ namespace P2CModel.Nodes.Smart_Analyser
 			public void DeterminatedRead(DeterminatedReadDelegate childsSender)
 			{
 				// The callback can set the shared flag to false to stop the walk early.
-				ObjectRef<bool> objRef = new ObjectRef<bool>(true);
+				ObjectRef<bool> continue_ = new ObjectRef<bool>(true);
 				foreach(INode childNode in node.Nodes)
 				{
-					childsSender(childNode as IDeterminatedNode, objRef);
-					if(!(bool)objRef)
+					childsSender(childNode as IDeterminatedNode, continue_);
+					if(!(bool)continue_)
 						break;
 				}
 			}

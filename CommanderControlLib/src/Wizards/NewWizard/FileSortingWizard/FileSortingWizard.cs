@@ -24,7 +24,7 @@ namespace CommanderControlLib.Wizards.NewWizard.FileSortingWizard
 
 		public FileSortingWizard(StorageNode node)
 		{
-			this.DeepEnumerateChanged += delegate(bool flag) { indexingOptions.DeepEnumerate = flag; };
+			this.DeepEnumerateChanged += delegate(bool deepEnumerate) { indexingOptions.DeepEnumerate = deepEnumerate; };
 			checkBoxDeepEnumerate.CheckedChanged += delegate(object sender, EventArgs e)
 			{
 				DeepEnumerateChanged(checkBoxDeepEnumerate.Checked);

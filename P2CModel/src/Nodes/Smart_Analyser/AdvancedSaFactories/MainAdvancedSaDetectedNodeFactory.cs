@@ -21,17 +21,16 @@ namespace P2CModel.Nodes.Smart_Analyser.AdvancedSaFactories
 		{
 			lock (detectedNodeFactoriesDic)
 			{
-				IAdvancedSaDetectedNodeFactory advSaDetectenNodeFactory = null;
+				IAdvancedSaDetectedNodeFactory advSaDetectedNodeFactory = null;
 				// An unmapped status gets a base factory, and it is kept for later calls with that
 				// status.
-				if (!detectedNodeFactoriesDic.TryGetValue(dataEntry.ExistStatus, out advSaDetectenNodeFactory))
+				if (!detectedNodeFactoriesDic.TryGetValue(dataEntry.ExistStatus, out advSaDetectedNodeFactory))
 				{
-					advSaDetectenNodeFactory = new AdvancedSaBaseDetectedNodeFactory();
-					detectedNodeFactoriesDic.Add(dataEntry.ExistStatus, advSaDetectenNodeFactory);
+					advSaDetectedNodeFactory = new AdvancedSaBaseDetectedNodeFactory();
+					detectedNodeFactoriesDic.Add(dataEntry.ExistStatus, advSaDetectedNodeFactory);
 				}
 
-				AdvancedSaBaseDetectedNode resultNode = advSaDetectenNodeFactory.CreateAdvancedSaDetectedNode(parent, commonDataEntry, dataEntry, urlIndex);
-				return resultNode;
+				return advSaDetectedNodeFactory.CreateAdvancedSaDetectedNode(parent, commonDataEntry, dataEntry, urlIndex);
 			}
 		}
 

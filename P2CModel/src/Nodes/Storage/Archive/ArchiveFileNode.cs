@@ -18,7 +18,7 @@ namespace P2CModel.Nodes.Storage.Archive
 			}
 		}
 
-		internal static ISortingValueCreator soringValueCreator = new ArchiveSortingValueCreator(typeof(ArchiveFileNode));
+		internal static ISortingValueCreator sortingValueCreator = new ArchiveSortingValueCreator(typeof(ArchiveFileNode));
 
 		public ArchiveFileNode(INode parent, StorageWrapper storage)
 			: base(parent, storage)
@@ -34,7 +34,7 @@ namespace P2CModel.Nodes.Storage.Archive
 
 		public ISortingValueCreator SortingValueCreator
 		{
-			get { return soringValueCreator; }
+			get { return sortingValueCreator; }
 		}
 
 		public IEnumerable<string> PropertiesColumnsNames

@@ -21,7 +21,7 @@ namespace P2CModel.Nodes.Storage.Archive
 
 		private static string[] propertiesNames = new string[] { "archive_size", "archive_packed_size", "archive_modified" };
 		internal static List<string> propertiesColumnsNames = new List<string>();
-		internal static ISortingValueCreator soringValueCreator = new ArchiveSortingValueCreator(typeof(ArchiveFolderNode));
+		internal static ISortingValueCreator sortingValueCreator = new ArchiveSortingValueCreator(typeof(ArchiveFolderNode));
 
 		static ArchiveFolderNode()
 		{
@@ -58,7 +58,7 @@ namespace P2CModel.Nodes.Storage.Archive
 
 		public ISortingValueCreator SortingValueCreator
 		{
-			get { return soringValueCreator; }
+			get { return sortingValueCreator; }
 		}
 
 		public IEnumerable<string> PropertiesColumnsNames

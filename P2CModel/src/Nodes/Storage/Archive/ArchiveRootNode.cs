@@ -38,7 +38,7 @@ namespace P2CModel.Nodes.Storage.Archive
         {
             get
             {
-                return ArchiveFolderNode.soringValueCreator;
+                return ArchiveFolderNode.sortingValueCreator;
             }
         }
 
@@ -117,15 +117,14 @@ namespace P2CModel.Nodes.Storage.Archive
 
         protected override UtilsLib.PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
         {
-            object value = val;
-            string c = category;
+            string propertyCategory = category;
             // A property not in the map keeps the category passed in.
-            if (!categoriesMap.TryGetValue(propertyName, out c))
+            if (!categoriesMap.TryGetValue(propertyName, out propertyCategory))
             {
-                c = category;
+                propertyCategory = category;
             }
 
-            return base.CreatePropertySpec(propertyName, c, value);
+            return base.CreatePropertySpec(propertyName, propertyCategory, val);
         }
     }
 }

@@ -68,32 +68,32 @@ namespace P2CModel.Nodes.Storage.EXT
 		{
 			PropertySpec propSpec = null;
 
-			string category_1 = resourceManager.GetHeader("Nodes.Properties.Category.FileAttributes");
-			string category_2 = resourceManager.GetHeader("Nodes.Properties.Category.FilePermissions");
+			string attributesCategory = resourceManager.GetHeader("Nodes.Properties.Category.FileAttributes");
+			string permissionsCategory = resourceManager.GetHeader("Nodes.Properties.Category.FilePermissions");
 
-			foreach (FileAttributes attrIdx in ExtAttributes)
+			foreach (FileAttributes attribute in ExtAttributes)
 			{
 				// Type values from 0x2000 up are not single bits, so they are skipped here and
 				// handled through the switch below.
-				if ((uint)attrIdx >= 0x2000)
+				if (attribute >= FileAttributes.CharacterDevice)
 					break;
 
 				// FIFO (0x1000) is the only type value tested as a single bit here, so it shows as
 				// its own flag.
-				object value = ((fileAttributes & (uint)attrIdx) != 0);
+				object value = ((fileAttributes & (uint)attribute) != 0);
 
 				// Values below 0x200 are the nine rwx bits and go in the permissions category;
 				// sticky, SGID, SUID and FIFO go in attributes.
-				if ((uint)attrIdx < 0x200)
+				if (attribute < FileAttributes.StickyBit)
 					propSpec = new PropertySpec(
-						resourceManager.GetHeader("Nodes.Properties.FileAttributes." + attrIdx),
+						resourceManager.GetHeader("Nodes.Properties.FileAttributes." + attribute),
 						value.GetType(),
-						category_2, "", value);
+						permissionsCategory, "", value);
 				else
 					propSpec = new PropertySpec(
-						resourceManager.GetHeader("Nodes.Properties.FileAttributes." + attrIdx),
+						resourceManager.GetHeader("Nodes.Properties.FileAttributes." + attribute),
 						value.GetType(),
-						category_1, "", value);
+						attributesCategory, "", value);
 
 				propSpec.Attributes = new Attribute[] { (new System.ComponentModel.ReadOnlyAttribute(true)) };
 
@@ -108,7 +108,7 @@ namespace P2CModel.Nodes.Storage.EXT
 			bool blockdev = false;
 			bool regularfile = false;
 			bool symblink = false;
-			bool unixpipe = false;
+			bool unixSocket = false;
 
 			// Any other value leaves all six flags false, and each is still added as a property.
 			switch (filetype)
@@ -129,38 +129,38 @@ namespace P2CModel.Nodes.Storage.EXT
 					symblink = true;
 					break;
 				case 6: // UNIX Socket
-					unixpipe = true;
+					unixSocket = true;
 					break;
 			}
 
 			propSpec = new PropertySpec(
 				resourceManager.GetHeader("Nodes.Properties.FileAttributes." + FileAttributes.CharacterDevice),
-				chardev.GetType(), category_1, "", chardev);
+				chardev.GetType(), attributesCategory, "", chardev);
 			propSpec.Attributes = new Attribute[] { (new System.ComponentModel.ReadOnlyAttribute(true)) };
 			propertyBag.Properties.Add(propSpec);
 			propSpec = new PropertySpec(
 				resourceManager.GetHeader("Nodes.Properties.FileAttributes." + FileAttributes.Directory),
-				directory.GetType(), category_1, "", directory);
+				directory.GetType(), attributesCategory, "", directory);
 			propSpec.Attributes = new Attribute[] { (new System.ComponentModel.ReadOnlyAttribute(true)) };
 			propertyBag.Properties.Add(propSpec);
 			propSpec = new PropertySpec(
 				resourceManager.GetHeader("Nodes.Properties.FileAttributes." + FileAttributes.BlockDevice),
-				blockdev.GetType(), category_1, "", blockdev);
+				blockdev.GetType(), attributesCategory, "", blockdev);
 			propSpec.Attributes = new Attribute[] { (new System.ComponentModel.ReadOnlyAttribute(true)) };
 			propertyBag.Properties.Add(propSpec);
 			propSpec = new PropertySpec(
 				resourceManager.GetHeader("Nodes.Properties.FileAttributes." + FileAttributes.RegularFile),
-				regularfile.GetType(), category_1, "", regularfile);
+				regularfile.GetType(), attributesCategory, "", regularfile);
 			propSpec.Attributes = new Attribute[] { (new System.ComponentModel.ReadOnlyAttribute(true)) };
 			propertyBag.Properties.Add(propSpec);
 			propSpec = new PropertySpec(
 				resourceManager.GetHeader("Nodes.Properties.FileAttributes." + FileAttributes.SymbolicLink),
-				symblink.GetType(), category_1, "", symblink);
+				symblink.GetType(), attributesCategory, "", symblink);
 			propSpec.Attributes = new Attribute[] { (new System.ComponentModel.ReadOnlyAttribute(true)) };
 			propertyBag.Properties.Add(propSpec);
 			propSpec = new PropertySpec(
 				resourceManager.GetHeader("Nodes.Properties.FileAttributes." + FileAttributes.UnixSocket),
-				unixpipe.GetType(), category_1, "", unixpipe);
+				unixSocket.GetType(), attributesCategory, "", unixSocket);
 
 			propSpec.Attributes = new Attribute[] { (new System.ComponentModel.ReadOnlyAttribute(true)) };
 			propertyBag.Properties.Add(propSpec);

@@ -146,7 +146,7 @@ namespace P2CModel.Nodes.Storage.FAT
 			{
 				if (Parent is FATRootNode)
 				{
-					return FATFolderNode.soringValueCreator;
+					return FATFolderNode.sortingValueCreator;
 				}
 				return null;
 			}

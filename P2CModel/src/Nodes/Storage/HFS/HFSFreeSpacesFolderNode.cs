@@ -78,26 +78,26 @@ namespace P2CModel.Nodes.Storage.HFS
 							long bytesCompleted = reader.ReadInt64();
 							long bytesTotal = reader.ReadInt64();
 
-							string[] propairsValues = null;
+							string[] progressData = null;
 
 							// A zero total means the size is unknown, so the raw byte count is
 							// shown, avoiding a division by zero.
 							if (bytesTotal == 0)
 							{
-								propairsValues = new string[] { StorageNode.strProcessingItems, string.Empty, bytesCompleted.ToString() };
+								progressData = new string[] { StorageNode.strProcessingItems, string.Empty, bytesCompleted.ToString() };
 							}
 							else
 							{
 								// The double math prevents overflow, e.g. 512 of 2048 bytes gives
 								// 25 %.
-								int v = (int)(100.0 * bytesCompleted / bytesTotal);
+								int percent = (int)(100.0 * bytesCompleted / bytesTotal);
 
-								string percentStr = string.Format("{0} %", v);
+								string percentStr = string.Format("{0} %", percent);
 
-								propairsValues = new string[] { StorageNode.strProcessingProc, string.Empty, percentStr };
+								progressData = new string[] { StorageNode.strProcessingProc, string.Empty, percentStr };
 							}
 
-							node.OnProgress(propairsValues);
+							node.OnProgress(progressData);
 						}
 					}
 			}

@@ -22,7 +22,7 @@ namespace P2CModel.Nodes.Storage.NTFS
 
 		private static string[] propertiesNames = new string[] { "file_size", "creation_time", "modification_time" };
 		internal static List<string> propertiesColumnsNames = new List<string>();
-		internal static ISortingValueCreator soringValueCreator = new ArchiveSortingValueCreator(typeof(NTFSFolderNode));
+		internal static ISortingValueCreator sortingValueCreator = new ArchiveSortingValueCreator(typeof(NTFSFolderNode));
 
 		static NTFSFolderNode()
 		{
@@ -59,7 +59,7 @@ namespace P2CModel.Nodes.Storage.NTFS
 
 		public ISortingValueCreator SortingValueCreator
 		{
-			get { return soringValueCreator; }
+			get { return sortingValueCreator; }
 		}
 
 		public IEnumerable<string> PropertiesColumnsNames

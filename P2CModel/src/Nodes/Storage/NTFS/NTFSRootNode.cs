@@ -262,7 +262,7 @@ namespace P2CModel.Nodes.Storage.NTFS
 		}
 
 		private ObjectRef<bool?> hasSmartAnalyzer = new ObjectRef<bool?>(null);
-		private object sycCurrentNodeRead = new object();
+		private object syncCurrentNodeRead = new object();
 
 		public NTFSRootNode(INode parent, StorageWrapper storage)
 			: base(parent, storage)
@@ -297,17 +297,17 @@ namespace P2CModel.Nodes.Storage.NTFS
 		private static Dictionary<string, string> categoriesMap;
 
 		/// <summary>
-		/// The first value given to s is always overwritten, because TryGetValue sets it to null on
-		/// a miss.
+		/// The first value given to propertyCategory is always overwritten, because TryGetValue sets
+		/// it to null on a miss.
 		/// </summary>
 		protected override PropertySpec CreatePropertySpec(string propertyName, string category, Object val)
 		{
-			string s = category;
-			if (!categoriesMap.TryGetValue(propertyName, out s))
+			string propertyCategory = category;
+			if (!categoriesMap.TryGetValue(propertyName, out propertyCategory))
 			{
-				s = category;
+				propertyCategory = category;
 			}
-			return base.CreatePropertySpec(propertyName, s, val);
+			return base.CreatePropertySpec(propertyName, propertyCategory, val);
 		}
 
 		/// <summary>
@@ -335,7 +335,7 @@ namespace P2CModel.Nodes.Storage.NTFS
 			{
 				if (Parent is NTFSRootNode)
 				{
-					return NTFSFolderNode.soringValueCreator;
+					return NTFSFolderNode.sortingValueCreator;
 				}
 				return null;
 			}

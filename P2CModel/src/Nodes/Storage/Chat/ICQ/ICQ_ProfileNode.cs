@@ -139,7 +139,7 @@ namespace P2CModel.Nodes.Storage.Chat.ICQ
         protected override UtilsLib.PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
         {
             object value = val;
-            string c = category;
+            string propertyCategory = category;
             if (propertyName == "owner_icq_gender" || propertyName == "ContactGender")
             {
                 // This unboxing cast throws if the gender value is not a boxed int, for example
@@ -163,11 +163,11 @@ namespace P2CModel.Nodes.Storage.Chat.ICQ
             if (storageType.StartsWith("chat/miranda"))
             {
                 // A name not in the map keeps the category passed in.
-                if (!categoriesMap.TryGetValue(propertyName, out c))
+                if (!categoriesMap.TryGetValue(propertyName, out propertyCategory))
                 {
-                    c = category;
+                    propertyCategory = category;
                 }
-                return base.CreatePropertySpec(propertyName, c, value);
+                return base.CreatePropertySpec(propertyName, propertyCategory, value);
             }
 
             return base.CreatePropertySpec(propertyName, category, value);
